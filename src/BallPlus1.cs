@@ -1,0 +1,8 @@
+using Assets.Scripts.Effects;
+
+/// <summary>
+/// Behaviour comes entirely from Plus1Base; this type adds nothing.
+/// </summary>
+public class BallPlus1 : Plus1Base
+{
+}

@@ -1,0 +1,42 @@
+using System.Collections;
+using UnityEngine;
+
+public class EmoticonSelectionPanel : MonoBehaviour
+{
+	private RectTransform _rect;
+
+	public RectTransform Rect => _rect ?? (_rect = GetComponent<RectTransform>());
+
+	public void Show()
+	{
+		// Alpha is zero while active so the panel stays invisible until the slide starts on the
+		// next frame.
+		GetComponent<CanvasGroup>().alpha = 0f;
+		base.gameObject.SetActive(value: true);
+		StartCoroutine(ShowCoroutine());
+	}
+
+	private IEnumerator ShowCoroutine()
+	{
+		yield return new WaitForEndOfFrame();
+		((Component)this).GetComponent<CanvasGroup>().alpha = 1f;
+		// The panel slides from one full height below its anchor (y = -height) up to 0.
+		LeanTween.value(Rect.sizeDelta.y, 0f, 0.4f).setEaseInCubic().setOnUpdate(SetAnchoredPosition);
+	}
+
+	public void SetAnchoredPosition(float value)
+	{
+		Vector2 anchoredPosition = Rect.anchoredPosition;
+		anchoredPosition.y = 0f - value;
+		Rect.anchoredPosition = anchoredPosition;
+	}
+
+	public void Hide()
+	{
+		// This runs the reverse slide, and the panel is deactivated only when the tween completes.
+		LeanTween.value(0f, Rect.sizeDelta.y, 0.4f).setEaseInOutCubic().setOnUpdate(SetAnchoredPosition).setOnComplete(delegate
+		{
+			base.gameObject.SetActive(value: false);
+		});
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class UI_ArenaItem : MonoBehaviour
+{
+
+    public ArenaSkin arena;
+
+
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
