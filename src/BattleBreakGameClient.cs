@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
+using Player = ExitGames.Client.Photon.LoadBalancing.Player;
 
 // ReSharper disable InconsistentNaming
  public class BattleBreakGameClient : LoadBalancingClient

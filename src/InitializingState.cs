@@ -1,3 +1,4 @@
+using Core.InitData;
 using System.Diagnostics;
 using Assets.Scripts.Managers;
 using ZenleRix;

@@ -1,3 +1,4 @@
+using Assets.Scripts.Managers;
 using System;
 using System.Collections;
 using System.Diagnostics;

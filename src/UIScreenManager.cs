@@ -54,7 +54,7 @@ public class UIScreenManager : ZenleRix.Singleton<UIScreenManager>
 	
 	//---------------------------------------------------------------------------------------------
 	#region Public & Protected Methods
-	public void GoTo(UIScreenId id, bool hideCurrent, object args = null)
+	public void GoTo(UIScreenId id, bool hideCurrent = true, object args = null)
 	{
 		if (id == UIScreenId.Top)
 		{

@@ -1,7 +1,7 @@
 using Assets.Scripts.GameModels;
 using Assets.Scripts.Managers;
 using Assets.Scripts.User;
-using BattleBreakGameClient;
+using static BattleBreakGameClient;
 using UnityEngine;
 
 /// <summary>

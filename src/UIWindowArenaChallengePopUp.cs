@@ -1,3 +1,4 @@
+using Assets.Scripts.User;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Multiplayer;

@@ -1,3 +1,4 @@
+using Core.InitData;
 using System;
 using ZenleRix;
 using Mc.Ads;

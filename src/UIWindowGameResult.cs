@@ -4,7 +4,6 @@ using System.Collections;
 using UnityEngine;
 using TMPro;
 using Assets.Scripts.GameModels;
-using Assets.Scripts.Utils;
 using Assets.Scripts.Managers;
 using Assets.Scripts.User;
 

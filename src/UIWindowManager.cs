@@ -62,12 +62,12 @@ public class UIWindowManager : Singleton<UIWindowManager>
     /// <summary>
     /// The back button path lets the top window choose its own response instead of closing.
     /// </summary>
-    public bool CloseTop(bool isBackButton = false)
+    public bool CloseTop(bool isBackClosing = false)
     {
         if(_windowStack.Count == 0)
             return false;
 
-        if (isBackButton)
+        if (isBackClosing)
         {
             GetWindow(_windowStack.Peek()).OnBackButtonPress();
         }
@@ -150,7 +150,7 @@ public class UIWindowManager : Singleton<UIWindowManager>
 	public void ShowExitConfirmation()
 	{
 		LastTimeExitConfirmationShowed = Time.time;
-		var confirmationWindow = GetWindow<Assets.Scripts.UI.Windows.UIWindowConfirmation>(UIWindowId.Confirmation);
+		var confirmationWindow = GetWindow<UIWindowConfirmation>(UIWindowId.Confirmation);
 		confirmationWindow.Initialize(UIWindowConfirmation.Options.Ok | UIWindowConfirmation.Options.Cancel,
 			Foundation.LocalizationService.Instance.Get("Text.Long.AreYouSureQuitGame"), Foundation.LocalizationService.Instance.Get("Text.Quit"));
 		confirmationWindow.SetButtonOk(Quit);

@@ -1,3 +1,4 @@
+using Core.InitData;
 using UnityEngine;
 
 public class UIWindowRateUs : UIWindow

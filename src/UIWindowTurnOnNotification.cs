@@ -1,3 +1,4 @@
+using Core.InitData;
 using System;
 using Assets.Scripts.Managers;
 using Assets.Scripts.User;

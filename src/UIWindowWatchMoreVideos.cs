@@ -1,3 +1,5 @@
+using Assets.Scripts.User;
+using Core.InitData;
 using ZenleRix;
 using Mc.Ads;
 using UnityEngine;

@@ -8,6 +8,7 @@ namespace ZenleRix
     public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
     {
         public static T instance;
+        public static T GetInstance => instance;
 
         /// <param name="instanceCheck">The potential duplicate of the static instance of this singleton</param>
         protected Singleton<T> InstanceCheck(Singleton<T> instanceCheck)

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using Assets.Scripts.GameModels;
 using Assets.Scripts.Managers;
 using UnityEngine;
-using BattleBreakGameClient;
+using static BattleBreakGameClient;
 using ZenleRix;
 
 namespace Assets.Scripts
 {
+	using ZenleRix = global::ZenleRix;
 	/// <summary>
 	/// Runs the two-player turn loop. Phases advance by enum order, one per event or Update step.
 	/// </summary>

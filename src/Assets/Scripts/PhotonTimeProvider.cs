@@ -1,4 +1,3 @@
-using Assets.Scripts.Game;
 using ExitGames.Client.Photon.LoadBalancing;
 
 namespace Assets.Scripts

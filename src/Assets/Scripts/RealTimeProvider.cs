@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Assets.Scripts.Game;
 
 namespace Assets.Scripts
 {

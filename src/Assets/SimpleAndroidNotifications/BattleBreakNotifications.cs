@@ -9,6 +9,7 @@ using Assets.Scripts.User;
 
 namespace Assets.SimpleAndroidNotifications
 {
+	using ZenleRix = global::ZenleRix;
     public class BattleBreakNotifications : MonoBehaviour
     {
         private enum NotificationType

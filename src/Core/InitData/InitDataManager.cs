@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Managers;
-using Assets.Scripts.PlayFab;
 using Assets.Scripts.Tools;
 using ZenleRix;
 using PlayFab;

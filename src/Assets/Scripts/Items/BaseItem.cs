@@ -7,6 +7,7 @@ using Foundation.Databinding;
 using ZenleRix;
 using PlayFab.ClientModels;
 using UnityEngine;
+using InitData = Core.InitData;
 
 namespace Assets.Scripts.Items
 {

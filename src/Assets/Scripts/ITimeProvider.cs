@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+    /// <summary>
+    /// Clock the turn timer reads, in seconds.
+    /// </summary>
+    public interface ITimeProvider
+    {
+        float CurrentTime { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public static class TextureExtensions
+{
+	/// <summary>
+	/// A sprite showing the whole texture, pivot at its centre.
+	/// </summary>
+	public static Sprite ToSprite(this Texture2D texture)
+	{
+		return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A full-screen overlay with a spinner that blocks input while something is pending (a purchase,
+/// a Facebook link). Each frame it checks its condition; once true it calls its callback and
+/// destroys itself. Made from the Resources prefab "UIWaitForCondition".
+/// </summary>
+public class UIWaitForCondition : MonoBehaviour
+{
+    private const string PrefabPath = "UIWaitForCondition";
+
+    private Func<bool> _condition;
+    private Action _onDone;
+    private bool _isDone;
+
+    /// <summary>
+    /// Shows the overlay under parent (normally the Top screen) until condition returns true; then
+    /// onDone, when given, is called. Without the prefab a bare object is made.
+    /// </summary>
+    public static new UIWaitForCondition Instantiate(Func<bool> condition, Action onDone, Transform parent)
+    {
+        GameObject prefab = Resources.Load<GameObject>(PrefabPath);
+        GameObject instance;
+        if (prefab != null)
+        {
+            instance = UnityEngine.Object.Instantiate(prefab, parent);
+        }
+        else
+        {
+            instance = new GameObject(PrefabPath);
+            instance.transform.SetParent(parent, false);
+        }
+
+        UIWaitForCondition wait = instance.GetComponent<UIWaitForCondition>();
+        if (wait == null)
+        {
+            wait = instance.AddComponent<UIWaitForCondition>();
+        }
+        wait._condition = condition;
+        wait._onDone = onDone;
+        return wait;
+    }
+
+    private void Update()
+    {
+        if (_isDone || (_condition != null && !_condition()))
+        {
+            return;
+        }
+
+        _isDone = true;
+        Destroy(gameObject);
+        if (_onDone != null)
+        {
+            _onDone();
+        }
+    }
+}
