@@ -25,7 +25,7 @@ public class BallsManager : MonoBehaviour
     {
         ballsList = new List<Ball> (GetComponentsInChildren<Ball>());
 
-        if (currentBall != null)
+        if (currentBall == null)
         {
             foreach (Ball ball in ballsList)
             {

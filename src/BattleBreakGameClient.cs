@@ -191,7 +191,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                     // "_24-05-17", so the pool starts fresh each day.
                     if(cachedRoomName == null)
                     {
-                        string room = "Matchmaking_" + _tier+_mode+"_"+arenaHash+"_"+DateTime.UtcNow.ToString("yy-MM-dd");
+                        string room = "Matchmaking_" + _tier+_mode+"_"+arenaHash+"_"+DateTime.UtcNow.ToString("yy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                         OpJoinOrCreateRoom(room, MatchmakingGameOptions, TypedLobby.Default);
                     }
                     else if(ZenleRix.GameStateManager.Current.Type == GameStateType.SearchingOpponent)

@@ -18,6 +18,7 @@ public class MainMenuState : GameState
         }
 
         UIScreenManager.instance.GoTo(UIScreenId.MainMenu);
+        CheckDailyGift();
         GameManager.instance.gameState = GameManager.GameState.menu;
 
         GameManager.instance.Pvp = true;

@@ -117,41 +117,49 @@ public class PlayerController : MonoBehaviour
     public RowsManager rowsManager
     {
         get { return _rowsManager != null ? _rowsManager : (_rowsManager = GetComponentInChildren<RowsManager>(true)); }
+        set { _rowsManager = value; }
     }
 
     public BallsContainer ballsContainer
     {
         get { return _ballsContainer != null ? _ballsContainer : (_ballsContainer = GetComponentInChildren<BallsContainer>(true)); }
+        set { _ballsContainer = value; }
     }
 
     public DragHandler dragHandler
     {
         get { return _dragHandler != null ? _dragHandler : (_dragHandler = GetComponentInChildren<DragHandler>(true)); }
+        set { _dragHandler = value; }
     }
 
     public ShootHandler shootHandler
     {
         get { return _shootHandler != null ? _shootHandler : (_shootHandler = GetComponentInChildren<ShootHandler>(true)); }
+        set { _shootHandler = value; }
     }
 
     public AvailableBallsText availableBallsText
     {
         get { return _availableBallsText != null ? _availableBallsText : (_availableBallsText = GetComponentInChildren<AvailableBallsText>(true)); }
+        set { _availableBallsText = value; }
     }
 
     public AutoShooter autoShooter
     {
         get { return _autoShooter != null ? _autoShooter : (_autoShooter = GetComponentInChildren<AutoShooter>(true)); }
+        set { _autoShooter = value; }
     }
 
     public MainBall mainBall
     {
         get { return _mainBall != null ? _mainBall : (_mainBall = GetComponentInChildren<MainBall>(true)); }
+        set { _mainBall = value; }
     }
 
     public ReturnBound returnBound
     {
         get { return _returnBound != null ? _returnBound : (_returnBound = GetComponentInChildren<ReturnBound>(true)); }
+        set { _returnBound = value; }
     }
 
     public Transform pointer
@@ -162,6 +170,7 @@ public class PlayerController : MonoBehaviour
                 _pointer = mainBall.transform;
             return _pointer;
         }
+        set { _pointer = value; }
     }
 
     /// <summary>

@@ -46,10 +46,14 @@ public class Row : MonoBehaviour, IEnumerable<RowObject>
     }
 
     /// <summary>
-    /// A new empty row at the centre line, appended to the manager's rows.
+    /// A new empty row at the centre line, appended to the manager's rows. Rows left empty by
+    /// earlier turns are cleared away first.
     /// </summary>
     public static Row CreateRow(RowsManager manager)
     {
+        foreach (var emptyRow in manager.rows.Where(r => r != null && !r.Any()).ToList())
+            emptyRow.DestroyThisRow();
+
         return CreateRow(manager, 0);
     }
 

@@ -79,6 +79,11 @@ public class ShootHandler : MonoBehaviour
         HookDragHandler();
     }
 
+    void OnEnable()
+    {
+        HookDragHandler();
+    }
+
     void OnDestroy()
     {
         if (_hookedDragHandler != null)
@@ -210,7 +215,9 @@ public class ShootHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// A new turn: the whole volley is available again.
+    /// A new turn: the whole volley is available again. The bot starts aiming at once (the
+    /// tutorial relies on it starting before the turn's row raises the wave); the shot itself
+    /// waits until GameLogic enables this handler.
     /// </summary>
     public void OnTurnStart()
     {

@@ -253,9 +253,9 @@ namespace Assets.Scripts
 					ZenleRix.Singleton<SoundManager>.instance.PlaySound(SoundId.Time_Ran_Out);
 			}
 
-			// A shot in flight is left to the all-balls-destroyed handler. Otherwise the turn
-			// skips to MoveRows.
-			if (phase != GamePhase.WaitForEndShoot)
+			// A shot in flight is left to the all-balls-destroyed handler, scrolling rows to their
+			// end-of-scrolling handler. A turn still waiting for its shot skips to MoveRows.
+			if (phase == GamePhase.WaitForShoot)
 				phase = GamePhase.MoveRows;
 		}
 
