@@ -46,12 +46,13 @@ namespace PlayFab.StandIn
             get { return Path.Combine(AppContext.BaseDirectory, "stubs", "PlayFab"); }
         }
 
+        // The starter pack's id is the game's own constant; the data files name it STARTER_PACK_ID.
         private static JObject Load(string name)
         {
             var path = Path.Combine(Folder, name);
             if (!File.Exists(path))
                 throw new FileNotFoundException("Backend data file missing: " + path);
-            using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(path))) { DateParseHandling = DateParseHandling.None })
+            using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(path).Replace("STARTER_PACK_ID", SpecialOfferManager.STARTER_PACK_ID))) { DateParseHandling = DateParseHandling.None })
                 return JObject.Load(reader);
         }
 
