@@ -53,7 +53,7 @@ public class Commands
 		}
 		catch (Exception e)
 		{
-			Console.WriteLine("Command failed: " + (e.InnerException ?? e).Message);
+			Console.WriteLine("Command failed: " + (e.InnerException ?? e));
 		}
 	}
 

@@ -23,8 +23,8 @@ public static class SceneGame
 
 	static readonly Type[] Singletons =
 	{
-		typeof(VersionManager), typeof(LoginManager), typeof(NetworkManager), typeof(FacebookFriendsManager), typeof(UserProfileManager),
-		typeof(ShopManager), typeof(InitDataManager), typeof(TimeManager), typeof(ArenaManager), typeof(ArenaSkinManager),
+		typeof(VersionManager), typeof(LoginManager), typeof(NetworkManager), typeof(FacebookFriendsManager), typeof(InitDataManager),
+		typeof(ShopManager), typeof(UserProfileManager), typeof(TimeManager), typeof(ArenaManager), typeof(ArenaSkinManager),
 		typeof(SpecialOfferManager), typeof(PurchaseManager), typeof(AnalyticsManager), typeof(NotificationManager),
 		typeof(BattleBreakNotifications), typeof(BattleBreakGoliath), typeof(GameGoliathWebGL), typeof(TapjoyUnity.Internal.TapjoyUnityInit),
 		typeof(Mc.Ads.AdManager), typeof(ScoreHandler), typeof(EffectPool), typeof(GraphicEffectsContainer), typeof(ColorsManager),
@@ -53,6 +53,7 @@ public static class SceneGame
 		var s = Singletons.ToDictionary(t => t, t => Root(roots, t.Name, t));
 		s[typeof(AnalyticsManager)].AddComponent<GoogleAnalyticsV4>();
 		s[typeof(InitDataManager)].GetComponent<InitDataManager>().downloadFromBackend = true;
+		s[typeof(ShopManager)].GetComponent<ShopManager>().AllItems = new List<Assets.Scripts.Items.BaseItem>();
 		Wire.Add<UnityPaymentPlatform>(s[typeof(PurchaseManager)], "UnityPaymentPlatform");
 		s[typeof(BattleBreakGoliath)].GetComponent<BattleBreakGoliath>().endpointUrl = "https://analytics.example/events";
 		var background = Prefabs.Art(Wire.Add<Transform>(s[typeof(ArenaSkinManager)], "Background").gameObject, "ArenaBackground");

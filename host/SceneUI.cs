@@ -353,6 +353,8 @@ public static class SceneUI
 		var rows = view.GetComponentsInChildren<BindingContext>().Where(c => c.ContextMode == Mode.MockBinding && c.DataInstance != null
 			&& !Listed.Contains(c.DataInstance)).Select(c => c.DataInstance).Distinct().OrderBy(o => _rowIndex.TryGetValue(o, out int i) ? i : 0).ToList();
 		if (rows.Count > 0) ListLines("rows", rows).ToList().ForEach(Console.WriteLine);
+		var toggles = view.GetComponentsInChildren<CustomToggle>().Select(t => t.name.Replace("Toggle", "") + (IsOn(t) ? " on" : " off")).ToList();
+		Wrap("  toggles: ", toggles, " | ");
 		foreach (var snap in view.GetComponentsInChildren<ScrollSnapRect>())
 			Console.WriteLine("  page " + snap.GetPage() + " of " + snap.PageCount + "  (click ScrollSnapRect.SetPage N | NextScreen | PreviousScreen)");
 		foreach (var behaviour in view.GetComponentsInChildren<MonoBehaviour>().Where(b => !(b is BindingBase || b is BindingContext || b is UIBehaviour)))
@@ -360,6 +362,12 @@ public static class SceneUI
 			var handlers = Handlers(behaviour.GetType()).ToList();
 			if (handlers.Count > 0) Wrap("  click " + behaviour.GetType().Name + ".", handlers, " | ");
 		}
+	}
+
+	static bool IsOn(CustomToggle toggle)
+	{
+		Vector3 Pos(string field) => ((Transform)typeof(CustomToggle).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(toggle)).position;
+		return (Pos("_knob") - Pos("_onPositionRect")).sqrMagnitude < (Pos("_knob") - Pos("_offPositionRect")).sqrMagnitude;
 	}
 
 	static void Wrap(string head, List<string> parts, string gap = "  ")
