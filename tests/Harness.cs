@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Managers;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +26,8 @@ public static class Game
 		Environment.SetEnvironmentVariable("GAME_BACKEND_DIR", BackendDir);
 		EngineLoop.Reset();
 		PlayFab.StandIn.Backend.Reset();
+		// What a new process starts with.
+		OfflineManager.OfflineMode = OfflineManager.IsOutdated = false;
 		_commands = new Commands();
 		_clock = Time.realtimeSinceStartup;
 		Scene.Start();
