@@ -42,6 +42,7 @@ public static class Game
 		UserProfileManager.instance.CurrentUser.Settings.TutorialEnded = 1;
 		GameManager.instance.CheckIfGoToMainMenu();
 		Assert(RunUntil(() => Screen() == UIScreenId.MainMenu), "in the menu");
+		Run(1);
 	}
 
 	public static void Command(string line)
