@@ -21,46 +21,12 @@ public class UIFloatText : MonoBehaviour
     [SerializeField]
     private float _floatDistance = 150f;
 
-    private TextMeshProUGUI Label
-    {
-        get
-        {
-            if (_label == null)
-            {
-                _label = GetComponentInChildren<TextMeshProUGUI>(true);
-            }
-            if (_label == null)
-            {
-                _label = gameObject.AddComponent<TextMeshProUGUI>();
-            }
-            return _label;
-        }
-    }
-
     /// <summary>
-    /// Creates a float text under parent (normally the Top screen). Without the prefab a bare label
-    /// is made.
+    /// Creates a float text from its prefab under parent (normally the Top screen).
     /// </summary>
     public static new UIFloatText Instantiate(Transform parent)
     {
-        GameObject prefab = Resources.Load<GameObject>(PrefabPath);
-        GameObject instance;
-        if (prefab != null)
-        {
-            instance = Object.Instantiate(prefab, parent);
-        }
-        else
-        {
-            instance = new GameObject(PrefabPath);
-            instance.transform.SetParent(parent, false);
-        }
-
-        UIFloatText floatText = instance.GetComponent<UIFloatText>();
-        if (floatText == null)
-        {
-            floatText = instance.AddComponent<UIFloatText>();
-        }
-        return floatText;
+        return Object.Instantiate(Resources.Load<GameObject>(PrefabPath), parent).GetComponent<UIFloatText>();
     }
 
     /// <summary>
@@ -68,8 +34,8 @@ public class UIFloatText : MonoBehaviour
     /// </summary>
     public void Show(string text, Color color, float offsetY)
     {
-        Label.text = text;
-        Label.color = color;
+        _label.text = text;
+        _label.color = color;
 
         transform.localPosition = new Vector3(0f, offsetY, 0f);
         transform.localScale = Vector3.zero;
@@ -84,7 +50,7 @@ public class UIFloatText : MonoBehaviour
             .setEaseInQuad();
         LeanTween.value(gameObject, color, transparent, _fadeTime)
             .setDelay(fadeDelay)
-            .setOnUpdate((Color value) => { Label.color = value; })
+            .setOnUpdate((Color value) => { _label.color = value; })
             .setOnComplete(() => { Destroy(gameObject); });
     }
 

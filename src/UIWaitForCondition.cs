@@ -16,27 +16,11 @@ public class UIWaitForCondition : MonoBehaviour
 
     /// <summary>
     /// Shows the overlay under parent (normally the Top screen) until condition returns true; then
-    /// onDone, when given, is called. Without the prefab a bare object is made.
+    /// onDone, when given, is called.
     /// </summary>
     public static new UIWaitForCondition Instantiate(Func<bool> condition, Action onDone, Transform parent)
     {
-        GameObject prefab = Resources.Load<GameObject>(PrefabPath);
-        GameObject instance;
-        if (prefab != null)
-        {
-            instance = UnityEngine.Object.Instantiate(prefab, parent);
-        }
-        else
-        {
-            instance = new GameObject(PrefabPath);
-            instance.transform.SetParent(parent, false);
-        }
-
-        UIWaitForCondition wait = instance.GetComponent<UIWaitForCondition>();
-        if (wait == null)
-        {
-            wait = instance.AddComponent<UIWaitForCondition>();
-        }
+        UIWaitForCondition wait = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(PrefabPath), parent).GetComponent<UIWaitForCondition>();
         wait._condition = condition;
         wait._onDone = onDone;
         return wait;
