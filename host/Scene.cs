@@ -17,6 +17,7 @@ public static class Scene
 		var roots = new List<GameObject>();
 		SceneGame.Build(roots);
 		SceneUI.Build(roots);
+		SceneShops.Build(roots);
 		foreach (var root in roots)
 			root.SetActive(true);
 	}
@@ -28,5 +29,6 @@ public static class Show
 	{
 		SceneUI.Print();
 		SceneGame.Print();
+		SceneShops.Print();
 	}
 }

@@ -76,7 +76,7 @@ public class ShopManager : Singleton<ShopManager>
         else
         {
             var data = PlayerPrefs.GetString(OfflineManager.DataSetKey.BasicStore.ToString());
-            if (data != null)
+            if (!string.IsNullOrEmpty(data))
                 StoreResultCallback(PlayFabSimpleJson.DeserializeObject<GetStoreItemsResult>(data));
         }
     }

@@ -37,6 +37,7 @@ public class UI_CharacterShop : UI_Shop
                 UI_ShopItem_Character itemCharacter = Instantiate(currentSkin.gameObject).GetComponent<UI_ShopItem_Character>();
                 itemCharacter.transform.parent = currentSkin.gameObject.transform.parent;
                 itemCharacter.skin = item;
+                skinsList.Add(itemCharacter);
             }
         }
     }

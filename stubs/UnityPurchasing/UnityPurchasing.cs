@@ -220,7 +220,7 @@ namespace UnityEngine.Purchasing
             var path = Path.Combine(AppContext.BaseDirectory, "stubs", "PlayFab", "Stores.json");
             if (File.Exists(path))
             {
-                foreach (var store in JObject.Parse(File.ReadAllText(path)).Properties())
+                foreach (var store in JObject.Parse(File.ReadAllText(path).Replace("STARTER_PACK_ID", SpecialOfferManager.STARTER_PACK_ID)).Properties())
                 {
                     var items = store.Value as JArray;
                     if (items == null) continue;

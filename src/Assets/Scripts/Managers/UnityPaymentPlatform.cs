@@ -101,6 +101,7 @@ namespace Assets.Scripts.Managers
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
         {
+            currentProduct = null;
             if (onFail != null)
                 onFail();
 
@@ -151,6 +152,7 @@ namespace Assets.Scripts.Managers
             if (product != null && product.availableToPurchase)
             {
                 Debug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
+                currentProduct = item;
                 m_StoreController.InitiatePurchase(product);
             }
             else
