@@ -303,6 +303,7 @@ public class FriendItem : Foundation.Databinding.ObservableObject, IComparable
             FirstName = userProfile.DisplayName.Split(' ')[0],
             Name = userProfile.DisplayName,
             Level = userProfile.Data.Level,
+            Installed = true,
             Picture = userProfile.Settings.CurrentAvatar
         };
     }

@@ -127,6 +127,7 @@ public class UIScreenMainMenu : UIScreen
 
 		UIWindowManager.instance.onActiveWindowCountChanged += OnActiveWindowCountChanged;
 		FacebookFriendsManager.instance.onOnlineCountChange += OnOnlineCountChange;
+		OnOnlineCountChange(FacebookFriendsManager.instance.FriendItems.FindAll(f => f.IsOnline).Count);
 		LoginManager.instance.OnUseGooglePlayServices += OnUseGooglePlayServices;
 	}
 	

@@ -86,7 +86,7 @@ public class UIWindowFacebookFriends : UIWindow
 
         StartCoroutine(ShowFriendsOnTweenEnd());
         
-        if(_invitableInitialized || _installedInitialized)
+        if(_invitableInitialized && _installedInitialized)
             return;
         
         Initialize();

@@ -99,7 +99,7 @@ namespace Assets.Scripts.Managers
             }
 
             var actDateReq = new GetFriendLeaderboardRequest {IncludeFacebookFriends = true, StatisticName = PlayerStatType.Last_Login.ToString(), MaxResultsCount = 100};
-            PlayFabClientAPI.GetFriendLeaderboard(actDateReq, GetFriendLeaderboardLastLoginCallback, null);
+            OnFriendsInitialized += () => PlayFabClientAPI.GetFriendLeaderboard(actDateReq, GetFriendLeaderboardLastLoginCallback, null);
         }
 
         private void Init()

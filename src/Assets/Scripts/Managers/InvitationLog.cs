@@ -9,7 +9,7 @@ namespace Assets.Scripts.Managers
 {
     /// <summary>
     /// Stores sent invites in PlayerPrefs so invitable friends stay marked as invited until
-    /// InvitationTimeout minutes pass, including across restarts.
+    /// InvitationTimeout seconds pass, including across restarts.
     /// </summary>
     public class InvitationLog
     {
@@ -55,8 +55,7 @@ namespace Assets.Scripts.Managers
             _manager = manager;
             var config = InitDataManager.instance.initData.GameConfig;
 
-            // InvitationTimeout is read in minutes.
-            invitationTimeout = TimeSpan.FromMinutes((double) config.InvitationTimeout);
+            invitationTimeout = TimeSpan.FromSeconds((double) config.InvitationTimeout);
             Load();
             TryRemoveOld();
             foreach (var invitation in invitations)

@@ -299,7 +299,7 @@ namespace Assets.Scripts.Social {
                 PlayFabClientAPI.AddFriend(request, ResultCallback, PlayFabCalls.OnPlayFabCallbackError);
             }
 
-            Debug.LogError("show invite friends result");
+            Debug.Log("show invite friends result");
         }
 
         private void ResultCallback(AddFriendResult result) {
