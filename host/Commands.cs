@@ -46,7 +46,7 @@ public class Commands
 				case "pause": EngineLoop.SendApplicationPause(true); break;
 				case "resume": EngineLoop.SendApplicationPause(false); break;
 				case "console": Console.WriteLine("[console] " + DebugConsole.Execute(rest)); break;
-				case "gui": GUI.Press(rest); break;
+				case "gui": _perFrame.Enqueue(() => GUI.Press(rest)); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("Unknown command: " + parts[0]); break;
 			}

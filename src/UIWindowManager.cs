@@ -169,16 +169,17 @@ public class UIWindowManager : Singleton<UIWindowManager>
     }
 
     /// <summary>
-    /// Gives every object its quit message and destroys it before killing the process.
+    /// Gives every object its quit message, then destroys them all before killing the process.
     /// </summary>
     public static void Quit()
     {
         var gos = FindObjectsOfType<GameObject>();
         foreach (var go in gos)
+            if (go != null) go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+        foreach (var go in gos)
         {
             if (go != null)
             {
-                go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
                 DestroyImmediate(go);
             }
         }

@@ -24,7 +24,7 @@ public static class DebugConsole
     }
 
     /// <summary>
-    /// Runs a typed line: the first word is the command, the rest are its arguments (split on spaces;
+    /// Runs a typed line: the first word names the command, which gets all the words (split on spaces;
     /// "double quotes" keep spaces in one argument). Prints and returns the command's answer; "help" lists
     /// the commands.
     /// </summary>
@@ -36,7 +36,8 @@ public static class DebugConsole
             return null;
         }
         var name = words[0];
-        var args = words.GetRange(1, words.Count - 1).ToArray();
+        // As the plug-in does, the command's own name comes first (args[0]).
+        var args = words.ToArray();
         object result;
         Entry entry;
         if (Commands.TryGetValue(name, out entry))

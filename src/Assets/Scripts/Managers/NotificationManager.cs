@@ -72,7 +72,7 @@ namespace Assets.Scripts.Managers
         protected override void Awake()
         {
             base.Awake();
-            notificationPlatform = new GCMNotificationPlatform();
+            notificationPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? new iOSNotificationPlatform() : new GCMNotificationPlatform();
         }
 
         void Start()
