@@ -154,7 +154,7 @@ public class UIWindowGameResult : UIWindow
     {
         // An ease-in quartic keeps the text mostly opaque early and fades it mainly near the end.
         LeanTween.value(1f, 0f, 2.5f).setEaseInQuart().setOnUpdate(SetTextAlpha);
-        _xpRect.localPosition = _xpRectFrom.position;
+        _xpRect.position = _xpRectFrom.position;
         LeanTween.move(_xpRect.gameObject, _xpRectTo, 2.5f);
     }
 
