@@ -54,7 +54,9 @@ public static class Program
 			}
 			next = Math.Max(next + FrameTime, now);
 			commands.BeforeFrame();
-			EngineLoop.RunFrame(FrameTime);
+			// An app in the background runs no frames; real time goes on.
+			if (Application.isFocused)
+				EngineLoop.RunFrame(FrameTime);
 		}
 		EngineLoop.SendApplicationQuit();
 		return 0;

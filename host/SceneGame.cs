@@ -53,6 +53,8 @@ public static class SceneGame
 		var s = Singletons.ToDictionary(t => t, t => Root(roots, t.Name, t));
 		s[typeof(AnalyticsManager)].AddComponent<GoogleAnalyticsV4>();
 		s[typeof(InitDataManager)].GetComponent<InitDataManager>().downloadFromBackend = true;
+		// The title data the scene was saved with: offline practice before any download uses it.
+		s[typeof(InitDataManager)].GetComponent<InitDataManager>().initData = Newtonsoft.Json.JsonConvert.DeserializeObject<InitData>(System.IO.File.ReadAllText(System.IO.Path.Combine(PlayFab.StandIn.TitleContent.Folder, "TitleData.json")));
 		s[typeof(ShopManager)].GetComponent<ShopManager>().AllItems = new List<Assets.Scripts.Items.BaseItem>();
 		Wire.Add<UnityPaymentPlatform>(s[typeof(PurchaseManager)], "UnityPaymentPlatform");
 		s[typeof(BattleBreakGoliath)].GetComponent<BattleBreakGoliath>().endpointUrl = "https://analytics.example/events";
@@ -241,7 +243,9 @@ public static class SceneGame
 			var p = player.pointer.position;
 			Console.WriteLine("  " + player.Type + (player.IsLocal ? " (local) " : " ") + player.Info.Name + ": balls " + player.shootHandler.ammos
 				+ ", score " + player.Score + ", shooting point (" + p.x.ToString("0.00") + ", " + p.y.ToString("0.00") + "), " + player.shootHandler.Status
-				+ (player.IsAlerted ? ", DANGER" : ""));
+				+ (player.IsAlerted ? ", DANGER" : "")
+				+ (player.Info.ShowEmoticon ? ", emote \"" + player.Info.Emotikon + "\"" : "")
+				+ (string.IsNullOrEmpty(player.Info.SpeechBubbleText) ? "" : ", says \"" + player.Info.SpeechBubbleText + "\""));
 			var rows = player.rowsManager.rows.Where(r => r != null).OrderBy(r => player.Type == PlayerType.Top ? -r.position : r.position);
 			foreach (var row in rows)
 				Console.WriteLine("    row " + row.position + " (y " + row.transform.position.y.ToString("0.00") + "): "

@@ -283,9 +283,6 @@ public class LoginManager : Singleton<LoginManager>
     {
         waitingtime = 0;
         OfflineManager.OfflineMode = true;
-        // The managers load the title data and catalog cached by the last online start.
-        if (OnOfflineLogin != null)
-            OnOfflineLogin();
         UserProfileManager.instance.SetOfflineUserProfile();
         Arena arena = ArenaManager.instance.CurrentArena;
         GameManager.instance.PlayWithBot();

@@ -28,6 +28,9 @@ public static class Game
 		PlayFab.StandIn.Backend.Reset();
 		// What a new process starts with.
 		OfflineManager.OfflineMode = OfflineManager.IsOutdated = false;
+		Facebook.Unity.FB.LogOut();
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+		DragHandler.InputEnabled = true;
 		_commands = new Commands();
 		_clock = Time.realtimeSinceStartup;
 		Scene.Start();
@@ -38,7 +41,7 @@ public static class Game
 	{
 		Start();
 		Assert(RunUntil(() => GameManager.instance.IsInitialized), "signed in");
-		PlayerPrefs.SetInt("GuestLogin", 1);
+		LoginManager.instance.UseGuestToLogin = true;
 		UserProfileManager.instance.CurrentUser.Settings.TutorialEnded = 1;
 		GameManager.instance.CheckIfGoToMainMenu();
 		Assert(RunUntil(() => Screen() == UIScreenId.MainMenu), "in the menu");

@@ -18,7 +18,7 @@ namespace RealtimeServer
         {
             var address = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER");
             if (string.IsNullOrEmpty(address))
-                address = "127.0.0.1:5055";
+                address = string.Empty; // no fixed address: the caller names the port
 
             var split = address.LastIndexOf(':');
             IPAddress host;
