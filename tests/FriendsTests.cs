@@ -57,6 +57,12 @@ public class FriendsTests : IDisposable
 		Assert.True(Game.RunUntil(() => friends.InvitableFriendItems[1].Invited));
 		Game.Command("click UIWindowFacebookFriends.OnInviteAllButtonClick");
 		Assert.True(Game.RunUntil(() => friends.InvitableFriendItems.All(f => f.Invited)));
+		// The search field keeps the names that start with what was typed.
+		Game.Command("click UIWindowFacebookFriends.OnSearchEndEdit B");
+		var list = Game.Window<UIWindowFacebookFriends>(UIWindowId.FacebookFriends).GetComponentInChildren<FriendRecycledList>(true);
+		Func<string, IEnumerable<string>> shown = field => ((List<FriendItem>)typeof(FriendRecycledList).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list)).Select(f => f.Name);
+		Assert.Equal(new[] { "Bob Stone" }, shown("_installedFriendsData"));
+		Assert.Equal(new[] { "Beatriz Costa" }, shown("_invitableFriendsData"));
 
 		Game.Command("click FriendItem[0].OnChallengeClick");
 		Game.Command("click UIWindowArenaChallenge.OnPlayClick");
