@@ -109,6 +109,21 @@ public class NotificationTests : IDisposable
 	}
 
 	[Fact]
+	public void A_win_that_reaches_level_five_reports_it_to_adjust()
+	{
+		Game.StartInMenu();
+		UserProfileManager.instance.CurrentUser.Data.Experience = 690;
+		GameManager.instance.PlayWithBot();
+		Assert.True(Game.RunUntil(() => GameManager.instance.gameState == GameManager.GameState.game));
+		GameManager.instance.GameOver(GameManager.instance.LocalPlayer.Enemy.Type, GameResultType.Winner);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
+		bool opened = false;
+		var levelUp = Printed(() => { Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick"); opened = Game.RunUntil(() => Game.IsOpen(UIWindowId.LevelUp), 5); });
+		Assert.True(opened);
+		Assert.Contains("[Adjust] event level_5_reached", levelUp);
+	}
+
+	[Fact]
 	public void Currency_filter_only_known_codes_reach_the_transaction_report_the_event_goes_always()
 	{
 		Assert.Equal("EUR", AnalyticsCurrencyConversion.TryNormalize(" €"));
