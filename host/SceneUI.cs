@@ -25,27 +25,28 @@ public static class SceneUI
 	// The last value each model sent per member: what its widgets show (some getters return a constant).
 	static readonly Dictionary<(object, string), object> Sent = new Dictionary<(object, string), object>();
 
-	// Window id, behaviour, stackable, tweened (where the code waits for the open tween).
-	static readonly (UIWindowId id, Type type, bool stack, bool tween)[] WindowTable =
+	// Window id, behaviour, stackable. Stackable windows slide in and out: the stack counts on the slide
+	// out to keep the window under the top one and open it again when the top closes.
+	static readonly (UIWindowId id, Type type, bool stack)[] WindowTable =
 	{
-		(UIWindowId.ArenaChallenge, typeof(UIWindowArenaChallenge), true, false),
-		(UIWindowId.ArenaChallengePopUp, typeof(UIWindowArenaChallengePopUp), false, false),
-		(UIWindowId.BundleItem, typeof(UIWindowBundleItem), true, false),
-		(UIWindowId.Confirmation, typeof(UIWindowConfirmation), true, false),
-		(UIWindowId.DailyGift, typeof(UIWindowDailyGift), true, false),
-		(UIWindowId.FacebookFriends, typeof(UIWindowFacebookFriends), true, true),
-		(UIWindowId.FacebookLogin, typeof(UIWindowFacebookLogin), true, false),
-		(UIWindowId.FreeCoins, typeof(UIWindowFreeCoins), true, false),
-		(UIWindowId.GameResult, typeof(UIWindowGameResult), false, false),
-		(UIWindowId.GameResultMessage, typeof(UIWindowGameResultMessage), false, false),
-		(UIWindowId.LevelUp, typeof(UIWindowLevelUp), false, false),
-		(UIWindowId.NotEnoughFunds, typeof(UIWindowNotEnoughFunds), true, false),
-		(UIWindowId.RateUs, typeof(UIWindowRateUs), true, false),
-		(UIWindowId.Settings, typeof(UIWindowSettings), true, false),
-		(UIWindowId.Shop, typeof(UIWindowShop), true, false),
-		(UIWindowId.TurnOnNotification, typeof(UIWindowTurnOnNotification), true, false),
-		(UIWindowId.UserProfile, typeof(UIWindowUserProfile), true, false),
-		(UIWindowId.WatchMoreVideos, typeof(UIWindowWatchMoreVideos), true, true),
+		(UIWindowId.ArenaChallenge, typeof(UIWindowArenaChallenge), true),
+		(UIWindowId.ArenaChallengePopUp, typeof(UIWindowArenaChallengePopUp), false),
+		(UIWindowId.BundleItem, typeof(UIWindowBundleItem), true),
+		(UIWindowId.Confirmation, typeof(UIWindowConfirmation), true),
+		(UIWindowId.DailyGift, typeof(UIWindowDailyGift), true),
+		(UIWindowId.FacebookFriends, typeof(UIWindowFacebookFriends), true),
+		(UIWindowId.FacebookLogin, typeof(UIWindowFacebookLogin), true),
+		(UIWindowId.FreeCoins, typeof(UIWindowFreeCoins), true),
+		(UIWindowId.GameResult, typeof(UIWindowGameResult), false),
+		(UIWindowId.GameResultMessage, typeof(UIWindowGameResultMessage), false),
+		(UIWindowId.LevelUp, typeof(UIWindowLevelUp), false),
+		(UIWindowId.NotEnoughFunds, typeof(UIWindowNotEnoughFunds), true),
+		(UIWindowId.RateUs, typeof(UIWindowRateUs), true),
+		(UIWindowId.Settings, typeof(UIWindowSettings), true),
+		(UIWindowId.Shop, typeof(UIWindowShop), true),
+		(UIWindowId.TurnOnNotification, typeof(UIWindowTurnOnNotification), true),
+		(UIWindowId.UserProfile, typeof(UIWindowUserProfile), true),
+		(UIWindowId.WatchMoreVideos, typeof(UIWindowWatchMoreVideos), true),
 	};
 
 	static readonly string[] LevelUpRects =
@@ -89,8 +90,8 @@ public static class SceneUI
 		// Windows: inactive in the scene until opened.
 		var windows = Node(canvas, "Windows");
 		windows.AddComponent<UIWindowManager>();
-		foreach (var (id, type, stack, tween) in WindowTable)
-			Windows.Add(BuildWindow(windows, id, type, stack, tween));
+		foreach (var (id, type, stack) in WindowTable)
+			Windows.Add(BuildWindow(windows, id, type, stack));
 	}
 
 	// ---- building ------------------------------------------------------------------------------
@@ -215,7 +216,7 @@ public static class SceneUI
 		info.botomText = Rect(info.gameObject, "BottomText", 900, 200, 0, -500);
 	}
 
-	static UIWindow BuildWindow(GameObject parent, UIWindowId id, Type type, bool stack, bool tween)
+	static UIWindow BuildWindow(GameObject parent, UIWindowId id, Type type, bool stack)
 	{
 		var go = Node(parent, id + "Window");
 		var window = (UIWindow)go.AddComponent(type);
@@ -223,7 +224,7 @@ public static class SceneUI
 		Wire.Set(window, "_isStackable", stack);
 		Bind(window);
 		var body = go;
-		if (tween)
+		if (stack)
 		{
 			var fade = Part<Image>(go, "Backdrop");
 			fade.color = new Color(0f, 0f, 0f, 0.6f);

@@ -48,8 +48,11 @@ public static class Game
 		Run(1);
 	}
 
+	/// <summary>Typed as a player would: once the windows have stopped sliding.</summary>
 	public static void Command(string line)
 	{
+		Frame();
+		RunUntil(() => UIWindowManager.instance == null || !UIWindowManager.instance.GetComponentsInChildren<UIWindow>(true).Any(w => w.IsTweening), 2);
 		_commands.Run(line);
 		while (!_commands.Idle)
 			Frame();

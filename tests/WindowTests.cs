@@ -244,7 +244,7 @@ public class WindowTests
 	static void Back()
 	{
 		Game.Command("key Escape");
-		Game.Run(0.05f);
+		Game.Run(0.4f);
 	}
 
 	static void ReenterMenu()
