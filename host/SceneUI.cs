@@ -26,7 +26,9 @@ public static class SceneUI
 	static readonly Dictionary<(object, string), object> Sent = new Dictionary<(object, string), object>();
 
 	// Window id, behaviour, stackable. Stackable windows slide in and out: the stack counts on the slide
-	// out to keep the window under the top one and open it again when the top closes.
+	// out to keep the window under the top one and open it again when the top closes. The confirmation
+	// dialog closes at once: its buttons often lead straight to another window, which would otherwise
+	// find it still sliding out, keep it under itself and bring it back.
 	static readonly (UIWindowId id, Type type, bool stack)[] WindowTable =
 	{
 		(UIWindowId.ArenaChallenge, typeof(UIWindowArenaChallenge), true),
@@ -91,7 +93,7 @@ public static class SceneUI
 		var windows = Node(canvas, "Windows");
 		windows.AddComponent<UIWindowManager>();
 		foreach (var (id, type, stack) in WindowTable)
-			Windows.Add(BuildWindow(windows, id, type, stack));
+			Windows.Add(BuildWindow(windows, id, type, stack, stack && id != UIWindowId.Confirmation));
 	}
 
 	// ---- building ------------------------------------------------------------------------------
@@ -216,7 +218,7 @@ public static class SceneUI
 		info.botomText = Rect(info.gameObject, "BottomText", 900, 200, 0, -500);
 	}
 
-	static UIWindow BuildWindow(GameObject parent, UIWindowId id, Type type, bool stack)
+	static UIWindow BuildWindow(GameObject parent, UIWindowId id, Type type, bool stack, bool tween)
 	{
 		var go = Node(parent, id + "Window");
 		var window = (UIWindow)go.AddComponent(type);
@@ -224,7 +226,7 @@ public static class SceneUI
 		Wire.Set(window, "_isStackable", stack);
 		Bind(window);
 		var body = go;
-		if (stack)
+		if (tween)
 		{
 			var fade = Part<Image>(go, "Backdrop");
 			fade.color = new Color(0f, 0f, 0f, 0.6f);

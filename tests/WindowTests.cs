@@ -41,6 +41,10 @@ public class WindowTests
 		Assert.Equal(LocalizationService.Instance.Get("Text.Long.AreYouSureExitMenu"), dialog.MessageText);
 		Back();
 		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu, 5));
+		// The window the menu opens takes the answered question's place; closing it doesn't bring the question back.
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.DailyGift), 2));
+		Back();
+		Assert.False(Game.IsOpen(UIWindowId.Confirmation));
 	}
 
 	[Fact]
