@@ -125,13 +125,29 @@ sealed class BattleRecorder
         }
     }
 
+    /// <summary>
+    /// The recording so far, under the default name in the device's persistent data. Shots of a
+    /// replay are not recorded again.
+    /// </summary>
     private void Save()
     {
+        if (isPlayingReplay)
+            return;
+        System.IO.File.WriteAllText(ReplayPath(DEFAULT_REPLAYNAME), JsonUtility.ToJson(this));
     }
 
+    /// <summary>
+    /// The named recording, or null when there is none.
+    /// </summary>
     public static BattleRecorder Load(string replayName)
     {
-        return null;
+        var path = ReplayPath(replayName);
+        return System.IO.File.Exists(path) ? JsonUtility.FromJson<BattleRecorder>(System.IO.File.ReadAllText(path)) : null;
+    }
+
+    private static string ReplayPath(string replayName)
+    {
+        return System.IO.Path.Combine(Application.persistentDataPath, replayName + ".json");
     }
 
     public static BattleRecorder LoadReplay(string fileName = DEFAULT_REPLAYNAME)

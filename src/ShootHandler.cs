@@ -10,7 +10,9 @@ public enum ShootState
 {
     canShoot,
     shooting,
-    shooted
+    shooted,
+    /// <summary>The turn has begun; its row is not on the board yet.</summary>
+    waitingForRow
 }
 
 /// <summary>
@@ -82,6 +84,8 @@ public class ShootHandler : MonoBehaviour
     void OnEnable()
     {
         HookDragHandler();
+        if (Status == ShootState.waitingForRow)
+            Status = ShootState.canShoot;
     }
 
     void OnDestroy()
@@ -215,14 +219,20 @@ public class ShootHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// A new turn: the whole volley is available again. The bot starts aiming at once (the
-    /// tutorial relies on it starting before the turn's row raises the wave); the shot itself
-    /// waits until GameLogic enables this handler.
+    /// A new turn: the whole volley is available again. In the tutorial the bot starts aiming at
+    /// once (it relies on starting before the turn's row raises the wave); otherwise aim and shot
+    /// wait for the turn's row: GameLogic enables this handler once the row is on the board.
     /// </summary>
     public void OnTurnStart()
     {
-        Status = ShootState.canShoot;
         ballsToShoot = ammos;
+        if (GameManager.instance.IsFTUEActive)
+        {
+            Status = ShootState.canShoot;
+            return;
+        }
+        Status = ShootState.waitingForRow;
+        enabled = false;
     }
 
     /// <summary>

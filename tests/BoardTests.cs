@@ -50,13 +50,18 @@ public class BoardTests
 		Game.StartInMenu();
 		Game.Command("click UIScreenMainMenu.OnPlayClick");
 		Assert.True(Game.RunUntil(() => GM.gameState == GameManager.GameState.game && Game.Screen() == UIScreenId.InGame, 40));
-		bool botDragged = false;
+		bool botDragged = false, aimedWithItsRow = true;
 		Bot.dragHandler.onDragingChange += on => botDragged |= on;
+		// The bot aims once its turn's row is on the board: its first aim never sees an empty one.
+		Application.LogCallback aim = (text, stack, type) => { if (text.StartsWith("[AutoShooter]")) aimedWithItsRow &= Bot.rowsManager.GetObjectCount<RowObject>() > 0; };
+		Application.logMessageReceived += aim;
 		Assert.True(Game.RunUntil(() => MyTurn() || Bot.HasTurn));
 		if (MyTurn())
 			Game.Command("drag 540 700 540 300 30");
 		Assert.True(Game.RunUntil(() => botDragged, 60));
 		Assert.True(Game.RunUntil(() => Bot.shootHandler.Status == ShootState.shooted, 20));
+		Application.logMessageReceived -= aim;
+		Assert.True(aimedWithItsRow);
 		// "Well played!" is answered with "Thanks!" at random (40%): send it until the bot answers.
 		for (int i = 0; i < 15 && Bot.Info.Emotikon != "Thanks!"; i++)
 		{
@@ -239,6 +244,52 @@ public class BoardTests
 		Assert.True(Game.RunUntil(() => Bot.Info.Rematch == BattleBreakGameClient.Rematch.No, 3));
 		Game.Command("click UIWindowGameResult.OnBackButtonClick");
 		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu));
+	}
+
+	[Fact]
+	public void A_result_window_left_with_back_leaves_no_answer_of_the_bot_for_the_next_match()
+	{
+		Game.StartInMenu();
+		GM.PlayWithBot();
+		Assert.True(Game.RunUntil(() => GM.gameState == GameManager.GameState.game, 40));
+		GM.GameOver(Me.Type, GameResultType.Loser);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
+		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
+		Game.Command("click UIWindowGameResult.OnBackButtonClick");
+		// The local player asks the next opponent for a rematch.
+		Me.Info.Rematch = BattleBreakGameClient.Rematch.Yes;
+		Game.Run(1.5f);
+		Assert.NotEqual(BattleBreakGameClient.Rematch.No, Bot.Info.Rematch);
+	}
+
+	[Fact]
+	public void A_match_is_recorded_and_the_console_replays_its_shots()
+	{
+		Game.StartInMenu();
+		var shots = new List<string>();
+		System.Action<float, PlayerType> record = (angle, type) => shots.Add(type + " " + angle.ToString("0.00"));
+		GM.BottomPlayer.shootHandler.onMadeShoot += record;
+		GM.TopPlayer.shootHandler.onMadeShoot += record;
+		GM.PlayWithBot();
+		Assert.True(Game.RunUntil(() => MyTurn(), 60));
+		Game.Command("drag 540 700 500 300 30");
+		Assert.True(Game.RunUntil(() => shots.Count == 2, 60));
+		var recorded = shots.ToList();
+		GM.GameOver(Me.Type, GameResultType.Loser);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
+		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
+		Game.Command("click UIWindowGameResult.OnBackButtonClick");
+		Assert.Equal("Replay not found", DebugConsole.Execute("replay nosuchname"));
+		shots.Clear();
+		// The replay draws its first turn anew; a side without a recorded shot waits out its turn (wall clock).
+		GM.timeForTurn = 2;
+		Assert.Equal("Starting replay", DebugConsole.Execute("replay"));
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (shots.Count < 2 && clock.Elapsed.TotalSeconds < 10)
+			Game.Run(0.1f);
+		Assert.Equal(recorded, shots);
 	}
 
 	[Fact]

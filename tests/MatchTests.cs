@@ -14,7 +14,7 @@ public class MatchTests
 		Assert.NotEqual(ShootState.canShoot, GameManager.instance.LocalPlayer.shootHandler.Status);
 		// The volley comes back and the turn goes to the bot, which aims and shoots in its turn.
 		Assert.True(Game.RunUntil(() => GameManager.instance.currentPlayer == GameManager.instance.LocalPlayer.Enemy, 60));
-		Assert.True(Game.RunUntil(() => GameManager.instance.LocalPlayer.Enemy.shootHandler.Status != ShootState.canShoot, 20));
+		Assert.True(Game.RunUntil(() => GameManager.instance.LocalPlayer.Enemy.shootHandler.Status == ShootState.shooted, 20));
 		// A brick reaching the local base line ends the match as the game-over bound does.
 		GameManager.instance.GameOver(GameManager.instance.LocalPlayer.Type, GameResultType.Loser);
 		Assert.Equal(GameManager.GameState.gameover, GameManager.instance.gameState);

@@ -53,5 +53,11 @@ public class StartTests : IDisposable
 		Game.Start();
 		BuildInfo.instance.ReleaseVersion = "0.0.1";
 		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.Confirmation) && Game.Window<UIWindowConfirmation>(UIWindowId.Confirmation).IsLocked));
+		// Update leaves the dialog as it is; practice closes it for good.
+		Game.Command("click UIWindowConfirmation.OnOkClick");
+		Game.Command("click UIWindowConfirmation.OnCancelClick");
+		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.InGame));
+		Game.Run(5);
+		Assert.False(Game.IsOpen(UIWindowId.Confirmation));
 	}
 }

@@ -83,10 +83,13 @@ namespace ZenleRix
 
             _current = next;
 
-            // Only the current state may tick.
+            // Only the current state may tick, and no other state's coroutines go on acting in it.
             foreach (var state in GetComponentsInChildren<GameState>(true))
             {
-                if (state != next && state.enabled)
+                if (state == next)
+                    continue;
+                state.StopAllCoroutines();
+                if (state.enabled)
                     state.enabled = false;
             }
 

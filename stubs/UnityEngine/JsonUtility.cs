@@ -77,6 +77,12 @@ namespace UnityEngine
 			protected override JsonObjectContract CreateObjectContract(Type objectType)
 			{
 				var c = base.CreateObjectContract(objectType);
+				// as Unity, a class without a parameterless constructor is made without running one
+				if (!objectType.IsValueType && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				{
+					c.DefaultCreator = () => Cloner.NewInstance(objectType);
+					c.DefaultCreatorNonPublic = false;
+				}
 				if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
 				{
 					c.OnSerializingCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());

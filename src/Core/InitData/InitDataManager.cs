@@ -79,7 +79,6 @@ namespace Core.InitData
         private void UpdateGame()
         {
             Application.OpenURL("https://play.google.com/store/apps/details?id=" + Application.bundleIdentifier);            
-            ShowVersionNotSupported();
         }
 
         private void OnOfflineLogin()
