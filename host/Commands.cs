@@ -1,6 +1,7 @@
 // The player's commands, one a line, applied between frames:
 //   press X Y | move X Y | release X Y | drag X1 Y1 X2 Y2 [frames]   pointer at screen points
 //   key NAME (Escape is the back button) | click Target.Method [arg] (Target[i] picks the i-th)
+//   type TEXT (into the input field on screen, then ends the edit)
 //   wait SECONDS | show | pause | resume | console LINE | gui LABEL | quit
 using System;
 using System.Collections.Generic;
@@ -41,6 +42,7 @@ public class Commands
 				case "drag": Drag(Point(parts, 1), Point(parts, 3), parts.Length > 5 ? int.Parse(parts[5]) : 20); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); break;
 				case "click": Click(parts[1], parts.Length > 2 ? rest.Substring(parts[1].Length).Trim() : null); break;
+				case "type": Type(rest); break;
 				case "wait": _waitUntil = Time.realtimeSinceStartup + float.Parse(parts[1], CultureInfo.InvariantCulture); break;
 				case "show": Show.Print(); break;
 				case "pause": EngineLoop.SendApplicationPause(true); break;
@@ -60,6 +62,19 @@ public class Commands
 	private static Vector3 Point(string[] parts, int index)
 	{
 		return new Vector3(float.Parse(parts[index], CultureInfo.InvariantCulture), float.Parse(parts[index + 1], CultureInfo.InvariantCulture), 0);
+	}
+
+	/// <summary>Types a line into the input field on screen and ends the edit, as the keyboard's done key does.</summary>
+	private static void Type(string text)
+	{
+		var field = UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+		if (field == null)
+		{
+			Console.WriteLine("No input field on screen");
+			return;
+		}
+		field.text = text;
+		field.onEndEdit.Invoke(field.text);
 	}
 
 	private void Drag(Vector3 from, Vector3 to, int frames)

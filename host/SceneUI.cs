@@ -93,7 +93,7 @@ public static class SceneUI
 		var windows = Node(canvas, "Windows");
 		windows.AddComponent<UIWindowManager>();
 		foreach (var (id, type, stack) in WindowTable)
-			Windows.Add(BuildWindow(windows, id, type, stack, stack && id != UIWindowId.Confirmation));
+			Windows.Add(BuildWindow(windows, id, type, stack, (stack || id == UIWindowId.ArenaChallengePopUp) && id != UIWindowId.Confirmation));
 	}
 
 	// ---- building ------------------------------------------------------------------------------
@@ -282,7 +282,10 @@ public static class SceneUI
 	{
 		window.DefaultItemColor = Color.white;
 		window.OnlineItemColor = Color.green;
-		Wire.Set(window, "_inputField", Part<TMP_InputField>(body, "Search", 800, 100, 0, 800));
+		var search = Part<TMP_InputField>(body, "Search", 800, 100, 0, 800);
+		Wire.Set(window, "_inputField", search);
+		// As the scene's event binding: the field's end of edit goes to the window's handler.
+		search.onEndEdit.AddListener((UnityEngine.Events.UnityAction<string>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<string>), window, "OnSearchEndEdit"));
 		var scroll = Part<ScrollRect>(body, "FriendScroll", 1000, 1400);
 		scroll.viewport = Rect(scroll.gameObject, "Viewport", 1000, 1400);
 		scroll.content = Rect(scroll.viewport.gameObject, "Content", 1000, 0);
@@ -474,7 +477,7 @@ public static class SceneUI
 			case BaseItem i:
 				return i.ItemId + " \"" + i.DisplayName + "\"" + (string.IsNullOrEmpty(i.PriceString) ? "" : " " + i.PriceString) + (i.Owned ? " owned" : "") + (i is SelectableItem sel && sel.Selected ? " selected" : "")
 					+ (i.IsAvailable ? "" : " (cannot pay)") + (i.IsInTransaction ? " (buying)" : "");
-			case FriendItem f: return f.Name + " L" + f.Level + (f.IsOnline ? " online" : "") + (f.Installed ? "" : " (invite" + (f.Invited ? "d)" : ")")) + (f.Installed && f.CanChallenge ? " can challenge" : "");
+			case FriendItem f: return f.Name + " L" + f.Level + (f.IsOnline ? " online" : "") + (f.Installed ? "" : " (invite" + (f.Invited ? "d)" : ")")) + (f.Installed && f.CanChallenge ? " can challenge" : "") + (f.Picture != null ? " picture" : "");
 			case Arena a: return a.Id + " \"" + a.Name + "\" fee " + a.EntryFee + " prize " + a.Prize + (a.IsLevelLocked ? " locked until L" + a.UnlockLevel : "");
 			case EmoticonButton e: return e.Text;
 			case DateTime d: return d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);

@@ -57,12 +57,16 @@ public class FriendsTests : IDisposable
 		Assert.True(Game.RunUntil(() => friends.InvitableFriendItems[1].Invited));
 		Game.Command("click UIWindowFacebookFriends.OnInviteAllButtonClick");
 		Assert.True(Game.RunUntil(() => friends.InvitableFriendItems.All(f => f.Invited)));
-		// The search field keeps the names that start with what was typed.
-		Game.Command("click UIWindowFacebookFriends.OnSearchEndEdit B");
+		// Every row's picture loads from the address Facebook answers.
+		Assert.True(Game.RunUntil(() => friends.FriendItems.Concat(friends.InvitableFriendItems).All(f => f.Picture != null), 5));
+		// The search field keeps the names that start with what was typed; nothing typed shows them all.
+		Game.Command("type B");
 		var list = Game.Window<UIWindowFacebookFriends>(UIWindowId.FacebookFriends).GetComponentInChildren<FriendRecycledList>(true);
 		Func<string, IEnumerable<string>> shown = field => ((List<FriendItem>)typeof(FriendRecycledList).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list)).Select(f => f.Name);
 		Assert.Equal(new[] { "Bob Stone" }, shown("_installedFriendsData"));
 		Assert.Equal(new[] { "Beatriz Costa" }, shown("_invitableFriendsData"));
+		Game.Command("type");
+		Assert.Equal(3, shown("_invitableFriendsData").Count());
 
 		Game.Command("click FriendItem[0].OnChallengeClick");
 		Game.Command("click UIWindowArenaChallenge.OnPlayClick");
@@ -100,6 +104,54 @@ public class FriendsTests : IDisposable
 		Assert.Equal(ZenleRix.GameStateType.SearchingOpponent, ZenleRix.GameStateManager.Current.Type);
 		Assert.True(NetworkGame.instance.client.IsChallengeMatch);
 		bob.Disconnect();
+	}
+
+	[Fact]
+	public void A_hidden_friend_gets_no_live_challenge_but_the_start_of_one_they_accepted()
+	{
+		SignIn("Bob", newBackend: true);
+		string bobId = UserProfile().PlayFabId;
+		SignIn("Alice");
+		string aliceId = UserProfile().PlayFabId;
+		var bob = new FriendCopy(bobId, visible: false);
+		Assert.True(Game.RunUntil(() => bob.Step() && bob.State == ExitGames.Client.Photon.LoadBalancing.ClientState.Joined));
+		Game.Run(1);
+		Assert.False(FacebookFriendsManager.instance.FriendItems[0].IsOnline);
+
+		Game.Command("click UIScreenMainMenu.OnFriendsClick");
+		Assert.True(Game.RunUntil(() => Game.Window<UIWindowFacebookFriends>(UIWindowId.FacebookFriends).IsInitialized));
+		Game.Command("click FriendItem[0].OnChallengeClick");
+		Game.Command("click UIWindowArenaChallenge.OnPlayClick");
+		Game.RunUntil(() => bob.Step() && false, 2);
+		Assert.Null(bob.Got(10));
+
+		// Bob accepts the challenge that reached him by push.
+		bob.Send(11, aliceId, "rookie");
+		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
+		Assert.True(Game.RunUntil(() => bob.Step() && Game.IsOpen(UIWindowId.ArenaChallengePopUp) && popUp.Text.Contains("accepted")));
+		Game.Command("click UIWindowArenaChallengePopUp.OnAcceptChallengeClick");
+		Assert.True(Game.RunUntil(() => bob.Step() && bob.Got(12) != null));
+		bob.Disconnect();
+	}
+
+	[Fact]
+	public void A_cant_play_notice_from_a_pop_ups_button_stays_for_its_pop_up_time()
+	{
+		SignIn("Bob", newBackend: true);
+		string bobId = UserProfile().PlayFabId;
+		SignIn("Alice");
+		string aliceId = UserProfile().PlayFabId;
+		var bob = new FriendCopy(bobId);
+		Assert.True(Game.RunUntil(() => bob.Step() && FacebookFriendsManager.instance.FriendItems[0].IsOnline));
+		bob.Send(10, aliceId, "rookie");
+		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
+		Assert.True(Game.RunUntil(() => bob.Step() && Game.IsOpen(UIWindowId.ArenaChallengePopUp) && popUp.Text.Contains("challenges you")));
+		// Bob is gone when Alice accepts.
+		bob.Disconnect();
+		Game.Command("click UIWindowArenaChallengePopUp.OnAcceptChallengeClick");
+		Game.Run(2);
+		Assert.True(Game.IsOpen(UIWindowId.ArenaChallengePopUp));
+		Assert.Contains("can't play", popUp.Text);
 	}
 
 	[Fact]
@@ -178,14 +230,14 @@ public class FriendsTests : IDisposable
 		private readonly string _id;
 		private readonly Dictionary<byte, ExitGames.Client.Photon.Hashtable> _got = new Dictionary<byte, ExitGames.Client.Photon.Hashtable>();
 
-		public FriendCopy(string playFabId) : base(null, BattleBreakGameClient.PhotonAppId, ZenleRix.Singleton<BuildInfo>.instance.ReleaseVersion)
+		public FriendCopy(string playFabId, bool visible = true) : base(null, BattleBreakGameClient.PhotonAppId, ZenleRix.Singleton<BuildInfo>.instance.ReleaseVersion)
 		{
 			_id = playFabId;
 			AuthValues = new ExitGames.Client.Photon.LoadBalancing.AuthenticationValues { AuthType = ExitGames.Client.Photon.LoadBalancing.CustomAuthenticationType.Custom };
 			AuthValues.AddAuthParameter("username", playFabId);
 			AuthValues.AddAuthParameter("token", "t");
 			AutoJoinLobby = false;
-			LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "pfid", playFabId } });
+			LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "pfid", playFabId }, { "visible", visible } });
 			ConnectToRegionMaster(Assets.Scripts.Multiplayer.NetworkManager.instance.CurrentGameRegion);
 		}
 

@@ -238,8 +238,11 @@ namespace Facebook.Unity
             return result;
         }
 
+        /// <summary>A user's picture: the servers here answer the blank placeholder beside users.json, which loads on this machine.</summary>
         private static Dictionary<string, object> PictureObject(string url)
         {
+            if (!string.IsNullOrEmpty(url))
+                url = "file://" + Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook", "picture.png");
             return new Dictionary<string, object>
             {
                 { "data", new Dictionary<string, object>

@@ -28,8 +28,11 @@ namespace TMPro
 	public class TMP_InputField : Selectable
 	{
 		public class OnChangeEvent : UnityEvent<string> { }
+		public class SubmitEvent : UnityEvent<string> { }
 
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		/// <summary>Raised when typing ends, with the text.</summary>
+		public SubmitEvent onEndEdit = new SubmitEvent();
 		[SerializeField] string m_Text = "";
 
 		/// <summary>A change raises onValueChanged.</summary>

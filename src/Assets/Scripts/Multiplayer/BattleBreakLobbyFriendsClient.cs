@@ -161,7 +161,8 @@ namespace Assets.Scripts.Multiplayer
             if (!IsConnectedToLobby || _user == null)
                 return false;
 
-            var friend = FindPresent(playFabId);
+            // A hidden player is offline to new challenges, not to the answers of one they accepted.
+            var friend = FindPresent(playFabId, code != FriendEvents.Challenge);
             if (friend == null)
                 return false;
 
@@ -173,14 +174,14 @@ namespace Assets.Scripts.Multiplayer
             return OpRaiseEvent(code, content, true, new RaiseEventOptions { TargetActors = new[] { friend.ID } });
         }
 
-        private Player FindPresent(string playFabId)
+        private Player FindPresent(string playFabId, bool evenHidden = false)
         {
             if (!IsConnectedToLobby)
                 return null;
 
             return CurrentRoom.Players.Values.FirstOrDefault(p => !p.IsLocal
                 && p.CustomProperties[PropPlayFabId] as string == playFabId
-                && !(p.CustomProperties[PropVisible] is bool && !(bool)p.CustomProperties[PropVisible]));
+                && (evenHidden || !(p.CustomProperties[PropVisible] is bool && !(bool)p.CustomProperties[PropVisible])));
         }
 
         private void RefreshFriendStatuses()
