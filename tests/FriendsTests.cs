@@ -81,11 +81,7 @@ public class FriendsTests : IDisposable
 	[Fact]
 	public void An_online_friend_shows_online_gets_the_challenge_at_once_and_accepting_and_confirming_starts_both_in_one_room()
 	{
-		SignIn("Bob", newBackend: true);
-		string bobId = UserProfile().PlayFabId;
-		SignIn("Alice");
-		string aliceId = UserProfile().PlayFabId;
-		var bob = new FriendCopy(bobId);
+		var bob = AliceWithBob(out string aliceId);
 		Assert.True(Game.RunUntil(() => bob.Step() && FacebookFriendsManager.instance.FriendItems[0].IsOnline));
 		Assert.Equal(1, UIScreenManager.instance.GetScreen<UIScreenMainMenu>(UIScreenId.MainMenu).FacebookOnlineFriendsCount);
 
@@ -109,11 +105,7 @@ public class FriendsTests : IDisposable
 	[Fact]
 	public void A_hidden_friend_gets_no_live_challenge_but_the_start_of_one_they_accepted()
 	{
-		SignIn("Bob", newBackend: true);
-		string bobId = UserProfile().PlayFabId;
-		SignIn("Alice");
-		string aliceId = UserProfile().PlayFabId;
-		var bob = new FriendCopy(bobId, visible: false);
+		var bob = AliceWithBob(out string aliceId, bobVisible: false);
 		Assert.True(Game.RunUntil(() => bob.Step() && bob.State == ExitGames.Client.Photon.LoadBalancing.ClientState.Joined));
 		Game.Run(1);
 		Assert.False(FacebookFriendsManager.instance.FriendItems[0].IsOnline);
@@ -137,11 +129,7 @@ public class FriendsTests : IDisposable
 	[Fact]
 	public void A_cant_play_notice_from_a_pop_ups_button_stays_for_its_pop_up_time()
 	{
-		SignIn("Bob", newBackend: true);
-		string bobId = UserProfile().PlayFabId;
-		SignIn("Alice");
-		string aliceId = UserProfile().PlayFabId;
-		var bob = new FriendCopy(bobId);
+		var bob = AliceWithBob(out string aliceId);
 		Assert.True(Game.RunUntil(() => bob.Step() && FacebookFriendsManager.instance.FriendItems[0].IsOnline));
 		bob.Send(10, aliceId, "rookie");
 		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
@@ -222,6 +210,16 @@ public class FriendsTests : IDisposable
 		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu && UserProfile().FacebookLinked));
 		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendsInitialized));
 		return Game.DeviceDir;
+	}
+
+	/// <summary>Alice signed in after Bob's first run, and Bob's friends connection from another copy of the game.</summary>
+	private static FriendCopy AliceWithBob(out string aliceId, bool bobVisible = true)
+	{
+		SignIn("Bob", newBackend: true);
+		string bobId = UserProfile().PlayFabId;
+		SignIn("Alice");
+		aliceId = UserProfile().PlayFabId;
+		return new FriendCopy(bobId, bobVisible);
 	}
 
 	/// <summary>The friends connection of another copy of the game, signed in as a friend.</summary>
