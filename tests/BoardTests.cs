@@ -252,11 +252,7 @@ public class BoardTests
 		Game.StartInMenu();
 		GM.PlayWithBot();
 		Assert.True(Game.RunUntil(() => GM.gameState == GameManager.GameState.game, 40));
-		GM.GameOver(Me.Type, GameResultType.Loser);
-		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
-		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
-		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
-		Game.Command("click UIWindowGameResult.OnBackButtonClick");
+		LoseAndGoBackFromTheResult();
 		// The local player asks the next opponent for a rematch.
 		Me.Info.Rematch = BattleBreakGameClient.Rematch.Yes;
 		Game.Run(1.5f);
@@ -276,11 +272,7 @@ public class BoardTests
 		Game.Command("drag 540 700 500 300 30");
 		Assert.True(Game.RunUntil(() => shots.Count == 2, 60));
 		var recorded = shots.ToList();
-		GM.GameOver(Me.Type, GameResultType.Loser);
-		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
-		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
-		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
-		Game.Command("click UIWindowGameResult.OnBackButtonClick");
+		LoseAndGoBackFromTheResult();
 		Assert.Equal("Replay not found", DebugConsole.Execute("replay nosuchname"));
 		shots.Clear();
 		// The replay draws its first turn anew; a side without a recorded shot waits out its turn (wall clock).
@@ -328,6 +320,16 @@ public class BoardTests
 	static bool MyTurn()
 	{
 		return GM.gameState == GameManager.GameState.game && GM.currentPlayer == Me && Me.shootHandler.enabled && Me.shootHandler.Status == ShootState.canShoot;
+	}
+
+	/// <summary>The match is lost; the result message and the result window are passed with Back.</summary>
+	static void LoseAndGoBackFromTheResult()
+	{
+		GM.GameOver(Me.Type, GameResultType.Loser);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
+		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
+		Game.Command("click UIWindowGameResult.OnBackButtonClick");
 	}
 
 	private class Stopped : ITimeProvider

@@ -55,6 +55,7 @@ namespace Facebook.Unity
         }
 
         private const string TokenPrefix = "FBTEST_";
+        private static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook");
         private static UsersFile file;
 
         private static UsersFile File
@@ -63,7 +64,7 @@ namespace Facebook.Unity
             {
                 if (file == null)
                 {
-                    var path = Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook", "users.json");
+                    var path = Path.Combine(Folder, "users.json");
                     file = System.IO.File.Exists(path)
                         ? JsonConvert.DeserializeObject<UsersFile>(System.IO.File.ReadAllText(path))
                         : new UsersFile { AppId = "0" };
@@ -242,7 +243,7 @@ namespace Facebook.Unity
         private static Dictionary<string, object> PictureObject(string url)
         {
             if (!string.IsNullOrEmpty(url))
-                url = "file://" + Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook", "picture.png");
+                url = "file://" + Path.Combine(Folder, "picture.png");
             return new Dictionary<string, object>
             {
                 { "data", new Dictionary<string, object>
