@@ -188,6 +188,8 @@ namespace PlayFab.StandIn
             AddStatistic(c.Me, "Total_Games", 1);
             c.Me.CurrentGame = new StartedGame { ArenaId = arenaId, OpponentId = c.Arg("OpponentId"), BallId = c.Arg("BallId"), StartTime = DateTime.UtcNow };
             c.Log("match in " + arenaId + " against " + c.Me.CurrentGame.OpponentId + ": SC -" + fee);
+            // A challenge from this opponent has led to this match: it is not shown again.
+            RemoveChallenges(c.Me, c.Me.CurrentGame.OpponentId);
             return new { Status = 0, Game = GameRecord(c.Me.CurrentGame, null, false) };
         }
 
@@ -304,12 +306,17 @@ namespace PlayFab.StandIn
         /// <summary>Removes the challenges the named player sent to the caller.</summary>
         private static object DeleteChallenge(Context c)
         {
-            var sender = c.Arg("PlayerId");
-            var challenges = Challenges(c.Me);
+            RemoveChallenges(c.Me, c.Arg("PlayerId"));
+            return new { };
+        }
+
+        /// <summary>Removes the challenges the sender stored for the account.</summary>
+        private static void RemoveChallenges(Account account, string sender)
+        {
+            var challenges = Challenges(account);
             foreach (var old in challenges.Where(ch => (string)ch["PlayerId"] == sender).ToList())
                 old.Remove();
-            c.Me.ReadOnlyData["Challenges"] = challenges.ToString(Formatting.None);
-            return new { };
+            account.ReadOnlyData["Challenges"] = challenges.ToString(Formatting.None);
         }
 
         /// <summary>Tells each listed friend (a push) that the player is online; one status per friend.</summary>
