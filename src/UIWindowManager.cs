@@ -84,13 +84,14 @@ public class UIWindowManager : Singleton<UIWindowManager>
     }
 
     /// <summary>
-    /// Ends only if each close soon fires the hidden event that pops the stack.
+    /// Pops each window before closing it, so the loop ends even when a close waits for its slide,
+    /// and no hidden event opens the window beneath.
     /// </summary>
     public void CloseAll()
     {
         while (_windowStack.Count > 0)
         {
-            CloseTop();
+            GetWindow(_windowStack.Pop()).Close();
         }
     }
 
@@ -109,13 +110,17 @@ public class UIWindowManager : Singleton<UIWindowManager>
 
     /// <summary>
     /// Opening a different window closes the current top first, so there is one visible stacked
-    /// window at a time.
+    /// window at a time. The top is popped before it closes, so its hidden event does not open the
+    /// window beneath; one still sliding out goes back to stay under the new window.
     /// </summary>
     private void OnWindowShown(UIWindow window)
     {
         if (_windowStack.Count > 0 && _windowStack.Peek() != window.Id)
         {
-            CloseTop();
+            var top = GetWindow(_windowStack.Pop());
+            top.Close();
+            if (top.gameObject.activeSelf)
+                _windowStack.Push(top.Id);
         }
 
         if (!_windowStack.Contains(window.Id))

@@ -240,6 +240,19 @@ public class WindowTests
 		Assert.True(wait == null && done == 1);
 	}
 
+	[Fact]
+	public void A_window_opened_over_a_dialog_on_a_stacked_window_does_not_bring_that_window_back()
+	{
+		Game.StartInMenu();
+		Game.Command("click UIScreenMainMenu.OnShopClick SCPack");
+		Game.Command("click UIWindowShop.OnItemClick sc_pack_small");
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.Confirmation) && !Game.IsOpen(UIWindowId.Shop), 5));
+		Game.Command("click UIScreenMainMenu.OnSettingsClick");
+		Game.Run(0.4f);
+		Assert.True(Game.IsOpen(UIWindowId.Settings));
+		Assert.False(Game.IsOpen(UIWindowId.Shop));
+	}
+
 	// ---- helpers ----
 
 	static string[] FloatTexts() =>
