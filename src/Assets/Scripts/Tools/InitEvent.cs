@@ -27,17 +27,12 @@ namespace Assets.Scripts.Tools {
 		}
 
 		/// <summary>
-		/// Removing the last pending handler returns null, which clears the field on "evt -= h". c1
-		/// must not be null.
+		/// Returns c1 even when no handler is left, so "evt -= h" keeps the field and its fired
+		/// state. c1 must not be null.
 		/// </summary>
 		public static InitEvent operator -(InitEvent c1, Action x) {
 			c1.onInit -= x;
-
-			if (c1.onInit == null) {
-				return null;
-			} else {
-				return c1;
-			}
+			return c1;
 		}
 
 		public void FireEvents() {
@@ -74,12 +69,7 @@ namespace Assets.Scripts.Tools {
 
 		public static InitEvent<T> operator -(InitEvent<T> c1, Action<T> x) {
 			c1.onInit -= x;
-
-			if (c1.onInit == null) {
-				return null;
-			} else {
-				return c1;
-			}
+			return c1;
 		}
 
 		/// <summary>
