@@ -56,24 +56,24 @@ namespace Foundation.Databinding
         private void Awake()
         {
             RectTransform = GetComponent<RectTransform>();
-            PrefabRectTransform = Prefab.GetComponent<RectTransform>();
-            DividerPrefabRectTransform = DividerPrefab.GetComponent<RectTransform>();
+            PrefabRectTransform = Prefab ? Prefab.GetComponent<RectTransform>() : null;
+            DividerPrefabRectTransform = DividerPrefab ? DividerPrefab.GetComponent<RectTransform>() : null;
             Init();
             if (Application.isPlaying)
             {
                 if (Prefab && DividerPrefab)
                 {
                     // SetParent keeps the world transform, which changes localScale under a
-                    // differently scaled parent, so the scale is saved and restored. Both
-                    // templates receive the item prefab's scale.
+                    // differently scaled parent, so each template's scale is saved and restored.
                     Vector3 scale = Prefab.transform.localScale;
+                    Vector3 dividerScale = DividerPrefab.transform.localScale;
                     Prefab.transform.SetParent(transform.parent);
                     Prefab.SetActive(false);
                     Prefab.transform.localScale = scale;
 
                     DividerPrefab.transform.SetParent(transform.parent);
                     DividerPrefab.SetActive(false);
-                    DividerPrefab.transform.localScale = scale;
+                    DividerPrefab.transform.localScale = dividerScale;
 
                     // Each item needs a BindingContext to receive its data; without one the binder
                     // disables itself.
@@ -116,6 +116,8 @@ namespace Foundation.Databinding
 
             if (DelayLoad)
             {
+                // A bind still waiting for its frame is replaced, so the newest source is shown.
+                StopAllCoroutines();
                 StartCoroutine(BindAsync(value));
             }
             else
@@ -232,11 +234,13 @@ namespace Foundation.Databinding
             var context = item.GetComponent<BindingContext>();
             context.DataInstance = obj;
             item.name = "_Item " + Index++;
-            // location indexes Children, which also holds divider entries.
-            Children.Insert(location, context);
+            // location is a data index; Children also holds divider 0 and one divider after every
+            // DividerInterval items.
+            var index = Math.Min(location + (DividerInterval > 0 ? location / DividerInterval : 0) + 1, Children.Count);
+            Children.Insert(index, context);
             if (SetAsFirstSibling)
             {
-                item.transform.SetSiblingIndex(location);
+                item.transform.SetSiblingIndex(Children.Count - 1 - index);
             }
         }
 
@@ -261,8 +265,8 @@ namespace Foundation.Databinding
             {
                 OnAdd(obj);
                 x++;
-                // DividerInterval must be greater than zero.
-                if (x % DividerInterval == 0)
+                // A DividerInterval of zero adds no divider after divider 0.
+                if (DividerInterval > 0 && x % DividerInterval == 0)
                     OnAddDivider(x / DividerInterval);
             }
         
