@@ -50,6 +50,18 @@ public class ScrollItemDisabler : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            // x is the left edge and the band runs right by width.
+            foreach (Vector3 corner in corners)
+            {
+                if (corner.x >= _scrollRectRect.x && corner.x <= _scrollRectRect.x + _scrollRectRect.width)
+                {
+                    inScreen = true;
+                    break;
+                }
+            }
+        }
         // Toggle and notify only when visibility actually changes.
         if (_view.gameObject.activeSelf && !inScreen || !_view.gameObject.activeSelf && inScreen)
         {

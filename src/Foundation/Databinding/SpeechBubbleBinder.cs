@@ -74,8 +74,11 @@ namespace Foundation.Databinding
                 return;
             }
 
-            // Cancels any typing or pending close from the previous text so the two do not mix.
+            // Cancels any tween, typing or pending close from the previous text so the two do not
+            // mix.
             StopAllCoroutines();
+            LeanTween.cancel(_view.gameObject);
+            LeanTween.cancel(gameObject);
             _textToShow = string.IsNullOrEmpty(_formatString) ? text : string.Format(_formatString, text);
             _label.text = string.Empty;
 
