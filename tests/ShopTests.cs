@@ -155,6 +155,26 @@ public class ShopTests : IDisposable
 	}
 
 	[Fact]
+	public void A_bundle_of_currencies_only_credits_them_when_bought()
+	{
+		var bundled = PlayFab.StandIn.TitleContent.FindItem(SpecialOfferManager.STARTER_PACK_ID).Bundle.BundledItems;
+		bundled.Clear();
+		try
+		{
+			Game.StartInMenu();
+			StandardPurchasingModule.TestAnswersPaid = true;
+			Item(SpecialOfferManager.STARTER_PACK_ID).Buy();
+			Assert.True(Game.RunUntil(() => !Item(SpecialOfferManager.STARTER_PACK_ID).IsInTransaction));
+			Assert.Equal(2500, (int)Me().Inventory.SoftCurrency);
+			Assert.Equal(40, (int)Me().Inventory.HardCurrency);
+		}
+		finally
+		{
+			bundled.Add("ball_laser");
+		}
+	}
+
+	[Fact]
 	public void The_starter_pack_is_not_offered_once_its_time_is_over_and_closes_when_the_time_runs_out()
 	{
 		Game.StartInMenu();

@@ -82,11 +82,12 @@ namespace Assets.Scripts.Items
 
             PlayFab.ClientModels.ItemInstance newItemInstance = new PlayFab.ClientModels.ItemInstance();
             // Only the first bundled item is credited, matching the icon chosen in the
-            // constructor.
+            // constructor; a bundle of currencies only credits no item.
             newItemInstance.ItemId = _catalogItem.Bundle.BundledItems.FirstOrDefault();
 
-            ShopManager.AddItemInstances(new System.Collections.Generic.List<PlayFab.ClientModels.ItemInstance>
-                {newItemInstance}, true);
+            if (newItemInstance.ItemId != null)
+                ShopManager.AddItemInstances(new System.Collections.Generic.List<PlayFab.ClientModels.ItemInstance>
+                    {newItemInstance}, true);
             
             // The currencies come from the amounts cached at construction, not from the catalog at
             // purchase time.
