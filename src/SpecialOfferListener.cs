@@ -78,8 +78,9 @@ public class SpecialOfferListener : ObservableBehaviour
         // Before Start runs the manager subscription is not yet set up; Start does the first sync.
         if(!_isInitialized) return;
 
-        // Coroutines stop while disabled, so the countdown is restarted from the real end time on
-        // re-enable.
+        // Coroutines stop and offers go unheard while disabled, so the listener subscribes again
+        // and the countdown is restarted from the real end time on re-enable.
+        SpecialOfferManager.instance.onSpecialOfferChanged += OnSpecialOfferChanged;
         OnSpecialOfferChanged(SpecialOfferManager.instance.CurrentItem);
     }
 
@@ -87,6 +88,8 @@ public class SpecialOfferListener : ObservableBehaviour
     {
         if (!_isInitialized) return;
 
+        if (SpecialOfferManager.instance != null)
+            SpecialOfferManager.instance.onSpecialOfferChanged -= OnSpecialOfferChanged;
         StopAllCoroutines();
     }
 

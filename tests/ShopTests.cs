@@ -140,6 +140,8 @@ public class ShopTests : IDisposable
 		ReenterMenu();
 		var offer = UIScreenManager.instance.GetComponentInChildren<SpecialOfferListener>(true);
 		Assert.True(offer.IsActive);
+		// The offer came while the menu was hidden: its listener was not asked to count down then.
+		Assert.DoesNotContain(Account().Events, e => e.EventName == "Error");
 		Assert.InRange(offer.Timer, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
 		Assert.NotEmpty(offer.TimerString);
 		Game.Command("click SpecialOfferListener.OnOfferClick");
