@@ -210,9 +210,9 @@ namespace Assets.Scripts.Items
         {
             get
             {
-                // Bundles report the amount of their first bundled currency; other items count as
-                // one.
-                return _catalogItem.Bundle != null ? (int)_catalogItem.Bundle.BundledVirtualCurrencies.First().Value : 1;
+                // Bundles report the amount of their first bundled currency (0 without one); other
+                // items count as one.
+                return _catalogItem.Bundle != null ? (int)(_catalogItem.Bundle.BundledVirtualCurrencies?.FirstOrDefault().Value ?? 0) : 1;
             }
         }
 
