@@ -45,8 +45,9 @@ public class ShopManager : Singleton<ShopManager>
     {
         var data = PlayerPrefs.GetString(OfflineManager.DataSetKey.ShopCatalog.ToString());
         // Replays the catalog cached by the last online ResultCallback, so both paths build items
-        // the same way.
-        ResultCallback(PlayFabSimpleJson.DeserializeObject<GetCatalogItemsResult>(data));
+        // the same way; with none cached yet there is nothing to replay.
+        if (!string.IsNullOrEmpty(data))
+            ResultCallback(PlayFabSimpleJson.DeserializeObject<GetCatalogItemsResult>(data));
     }
 
     private void OnOnLoginSuccess()
@@ -172,11 +173,11 @@ public class ShopManager : Singleton<ShopManager>
             }
 
 
+            Item = item;
             // Soft and hard currency go through the backend; the price is truncated to int, so
             // 99.9 is sent as 99.
             if (item.Currency == "SC" || item.Currency == "HC")
             {
-                Item = item;
                 var purchaseItemRequest = new PurchaseItemRequest
                 {
                     CatalogVersion = item.CatalogVersion,
@@ -223,6 +224,7 @@ public class ShopManager : Singleton<ShopManager>
 
         private void FireSuccess()
         {
+            Succeded = true;
             currentTransaction = null;
             if (onSuccess != null) onSuccess(this);
             if (onEnd != null) onEnd(this);
@@ -231,7 +233,6 @@ public class ShopManager : Singleton<ShopManager>
 
         private void ResultCallback(PurchaseItemResult result)
         {
-            Succeded = true;
             // Bundle contents are not added to the inventory here and no GeneratedId is set.
             if (Item.ItemClass != ItemClass.Bundle)
             {
