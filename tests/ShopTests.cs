@@ -140,6 +140,8 @@ public class ShopTests : IDisposable
 		ReenterMenu();
 		var offer = UIScreenManager.instance.GetComponentInChildren<SpecialOfferListener>(true);
 		Assert.True(offer.IsActive);
+		// The offer came while the menu was hidden: its listener was not asked to count down then.
+		Assert.DoesNotContain(Account().Events, e => e.EventName == "Error");
 		Assert.InRange(offer.Timer, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
 		Assert.NotEmpty(offer.TimerString);
 		Game.Command("click SpecialOfferListener.OnOfferClick");
@@ -152,6 +154,26 @@ public class ShopTests : IDisposable
 		Assert.Equal(40, (int)Me().Inventory.HardCurrency);
 		Game.Command("click UIScreenMainMenu.OnShopClick Ball");
 		Assert.Contains(Shop().Items, i => i.ItemId == "ball_laser" && ((SelectableItem)i).Selected);
+	}
+
+	[Fact]
+	public void A_bundle_of_currencies_only_credits_them_when_bought()
+	{
+		var bundled = PlayFab.StandIn.TitleContent.FindItem(SpecialOfferManager.STARTER_PACK_ID).Bundle.BundledItems;
+		bundled.Clear();
+		try
+		{
+			Game.StartInMenu();
+			StandardPurchasingModule.TestAnswersPaid = true;
+			Item(SpecialOfferManager.STARTER_PACK_ID).Buy();
+			Assert.True(Game.RunUntil(() => !Item(SpecialOfferManager.STARTER_PACK_ID).IsInTransaction));
+			Assert.Equal(2500, (int)Me().Inventory.SoftCurrency);
+			Assert.Equal(40, (int)Me().Inventory.HardCurrency);
+		}
+		finally
+		{
+			bundled.Add("ball_laser");
+		}
 	}
 
 	[Fact]
