@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Managers;
 using Assets.ZenleRix;
+using PlayFab.StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +145,16 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void With_no_challenges_stored_the_friends_last_login_still_arrives()
+	{
+		SignIn("Bob", newBackend: true);
+		var alice = SignIn("Alice");
+		EditAccount(UserProfile().PlayFabId, a => a.ReadOnlyData.Remove("Challenges"));
+		SignIn("Alice", device: alice);
+		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendItems[0].LastOnlineTime > DateTime.UtcNow.AddHours(-1), 5));
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts
@@ -179,6 +191,15 @@ public class FriendsTests : IDisposable
 		Assert.Equal("challenge 1", queue.Dequeue());
 		Assert.Equal("challenge 2", queue.Dequeue());
 		Assert.True(queue.IsEmpty());
+	}
+
+	private static void EditAccount(string playFabId, Action<Account> edit)
+	{
+		using (var tx = new BackendTransaction(Backend.Folder))
+		{
+			edit(tx.Get(playFabId));
+			tx.Commit();
+		}
 	}
 
 	private static Assets.Scripts.User.UserProfile UserProfile()

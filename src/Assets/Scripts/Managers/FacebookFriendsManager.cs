@@ -86,11 +86,9 @@ namespace Assets.Scripts.Managers
         {
             var minDateTime = DateTime.UtcNow.AddDays(-1);            
 
-            // With no challenges the last-login request below is skipped too, so no friend-online
-            // popups or online broadcasts happen for this user.
-            if (user.Data.Challenges == null) return;
-            
-            foreach (var challenge in user.Data.Challenges)
+            // With no challenges stored there are no challenge popups, but the last-login request
+            // below still goes out.
+            foreach (var challenge in user.Data.Challenges ?? Enumerable.Empty<ChallengeRecord>())
             {
                 if(challenge.CreatedAt < minDateTime) continue;                            
                 
