@@ -173,6 +173,11 @@ public class UIWindowArenaChallengePopUp : UIWindow
                 Debug.Log("Challenge rescheduled, waiting for lobby");
                 return false;
             }
+            else if (FriendItem == null)
+            {
+                // Not in the friend list, so there is no name or picture to show: dropped.
+                return false;
+            }
             else if (!FriendItem.IsOnline)
             {
                 // The sender went offline, so the notice is swapped for one offering to challenge
@@ -239,8 +244,8 @@ public class UIWindowArenaChallengePopUp : UIWindow
 
         public override bool Validate()
         {
-            // Unlike the online notice, this dereferences FriendItem without a null check.
-            if (!FriendItem.CanChallenge)
+            // A player who is not in the friend list can't be challenged, so the notice is dropped.
+            if (FriendItem == null || !FriendItem.CanChallenge)
                 return false;
 
             return base.Validate();

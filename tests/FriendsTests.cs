@@ -155,6 +155,21 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void A_stored_challenge_from_a_player_not_among_the_friends_is_dropped_and_a_friends_challenge_still_pops_up()
+	{
+		SignIn("Bob", newBackend: true);
+		string bobId = UserProfile().PlayFabId;
+		var alice = SignIn("Alice");
+		string aliceId = UserProfile().PlayFabId;
+		EditAccount(aliceId, a => a.ReadOnlyData["Challenges"] = "[{\"PlayerId\":\"0000000000000000\",\"ArenaId\":\"rookie\",\"CreatedAt\":\"" + DateTime.UtcNow.ToString("o") + "\"}]");
+		SignIn("Alice", device: alice);
+		Assert.True(Game.RunUntil(() => Assets.Scripts.Multiplayer.NetworkManager.instance.FriendsClient.IsConnectedToLobby && Backend.GetAccount(aliceId).PushDeviceToken != null));
+		EditAccount(aliceId, a => a.PendingPushes.Add(new PendingPush { Message = "Bob challenges you!", Data = { { "FromId", bobId }, { "ArenaId", "rookie" } } }));
+		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.ArenaChallengePopUp) && popUp.Text.Contains("Bob") && popUp.Text.Contains("offline"), 10));
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts
