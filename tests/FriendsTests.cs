@@ -170,6 +170,25 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void An_invitation_saved_in_another_culture_still_expires()
+	{
+		var alice = SignIn("Alice", newBackend: true);
+		var culture = CultureInfo.CurrentCulture;
+		try
+		{
+			// Dan was invited four minutes ago (expired) on a phone set to Thai.
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			var invitation = new InvitationLog.Invitation { Names = new[] { "Dan Reed" }, invitationTime = DateTime.UtcNow.AddMinutes(-4) };
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			PlayerPrefs.SetString("FB_INVITATIONS", JsonUtility.ToJson(new InvitationLog.InvitationContainer { invitations = new List<InvitationLog.Invitation> { invitation } }));
+			SignIn("Alice", device: alice);
+			Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.InvitableFriendsInitialized, 5));
+			Assert.False(FacebookFriendsManager.instance.InvitableFriendItems.Single(f => f.Name == "Dan Reed").Invited);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts

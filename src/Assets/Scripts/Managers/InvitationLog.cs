@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Core.InitData;
 using UnityEngine;
 
@@ -26,18 +27,21 @@ namespace Assets.Scripts.Managers
             private string serializedDate;
 
             /// <summary>
-            /// Stored as text with the current culture's format and parsed with the same culture; a
-            /// culture change between save and load can make parsing fail or misread the date.
+            /// Stored as text in the invariant culture's format, so a culture change between save
+            /// and load reads the same date; text that can't be read gives DateTime.MinValue, an
+            /// expired invitation.
             /// </summary>
             public DateTime invitationTime
             {
                 get
                 {
-                    return DateTime.Parse(serializedDate);
+                    DateTime time;
+                    DateTime.TryParse(serializedDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out time);
+                    return time;
                 }
                 set
                 {
-                    serializedDate = value.ToString();
+                    serializedDate = value.ToString(CultureInfo.InvariantCulture);
                 }
             }
         }
