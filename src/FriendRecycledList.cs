@@ -213,10 +213,14 @@ public class FriendRecycledList : MonoBehaviour
         OnPositionChanged(_lastAnchoredPosition);
     }
 
+    /// <summary>
+    /// Goes through UpdateFilter, so rows already shown go back to their pools as the type they
+    /// were taken out as, and the new list is filtered by what was typed.
+    /// </summary>
     public void UpdateAllInstalledFriends(List<FriendItem> data)
     {
         _installedFriendsDataAll = data;
-        UpdateInstalledFriends(data);
+        UpdateFilter(_filterString ?? string.Empty);
     }
 
     private void UpdateInstalledFriends(List<FriendItem> data)
@@ -231,7 +235,7 @@ public class FriendRecycledList : MonoBehaviour
     public void UpdateAllInvitableFriends(List<FriendItem> data)
     {
         _invitableFriendsDataAll = data;
-        UpdateInvitableFriends(data);
+        UpdateFilter(_filterString ?? string.Empty);
     }
 
     private void UpdateInvitableFriends(List<FriendItem> data)

@@ -80,8 +80,7 @@ public class UIWindowFacebookFriends : UIWindow
         _friendRecycledList.Init();
         IsInitialized = false;
         _inputField.text = string.Empty;
-        if (_invitableInitialized && _installedInitialized)
-            OnSearchEndEdit(string.Empty);
+        OnSearchEndEdit(string.Empty);
         base.Open();
 
         StartCoroutine(ShowFriendsOnTweenEnd());
@@ -115,6 +114,8 @@ public class UIWindowFacebookFriends : UIWindow
         StartCoroutine(WaitForFriendsCoroutine());
         StartCoroutine(WaitForInvitableFriendsCoroutine());
 
+        // Removed first: a reopen before both lists arrive runs this again.
+        FacebookFriendsManager.instance.onOnlineCountChange -= OnOnlineCountChange;
         FacebookFriendsManager.instance.onOnlineCountChange += OnOnlineCountChange;
 
         

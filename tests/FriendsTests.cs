@@ -189,6 +189,32 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void The_friends_window_searched_before_Facebook_was_linked_shows_every_friend_when_opened_after()
+	{
+		SignIn("Bob", newBackend: true);
+		Environment.SetEnvironmentVariable("GAME_FB_USER", "Alice");
+		Facebook.Unity.FB.LogOut();
+		Game.Start(newBackend: false);
+		Assert.True(Game.RunUntil(() => GameManager.instance.IsInitialized));
+		LoginManager.instance.UseGuestToLogin = true;
+		UserProfile().Settings.TutorialEnded = 1;
+		GameManager.instance.CheckIfGoToMainMenu();
+		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu));
+		Game.Command("click UIScreenMainMenu.OnFriendsClick");
+		Game.Command("type B");
+		Game.Command("click UIWindowFacebookFriends.OnBackButtonClick");
+		Game.Command("click UIScreenMainMenu.OnFacebookLoginClick");
+		Game.Command("click UIWindowFacebookLogin.OnButtonClick");
+		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendsInitialized && FacebookFriendsManager.instance.InvitableFriendsInitialized));
+
+		Game.Command("click UIScreenMainMenu.OnFriendsClick");
+		var window = Game.Window<UIWindowFacebookFriends>(UIWindowId.FacebookFriends);
+		Assert.True(Game.RunUntil(() => window.IsInitialized));
+		var shown = window.GetComponentsInChildren<Foundation.Databinding.BindingContext>().Select(c => c.DataInstance).OfType<FriendItem>();
+		Assert.Equal(new[] { "Bob Stone", "Anna Kowalska", "Beatriz Costa", "Dan Reed" }, shown.Select(f => f.Name));
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts
