@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API and SocialPlatforms interfaces (engine): Social forwards to Active; the default Active is a local platform with no service behind it (its user never signs in), answering on the next frame.
+// Stand-in for Unity's Social API and SocialPlatforms interfaces (engine): Social forwards to Active; the default Active is a local platform with no service behind it (its user never signs in), answering on the next frame. Impl.Achievement is Unity's plain IAchievement.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -128,6 +128,24 @@ namespace UnityEngine.SocialPlatforms
 		public void LoadFriends(ILocalUser user, Action<bool> callback) => user.LoadFriends(callback);
 		public void LoadScores(ILeaderboard board, Action<bool> callback) => Answer("LoadScores", () => callback?.Invoke(false));
 		public bool GetLoading(ILeaderboard board) => false;
+	}
+}
+
+namespace UnityEngine.SocialPlatforms.Impl
+{
+	/// <summary>An achievement's id and progress, as Unity's own implementation of IAchievement.</summary>
+	public class Achievement : IAchievement
+	{
+		public Achievement(string id, double percentCompleted)
+		{
+			this.id = id;
+			this.percentCompleted = percentCompleted;
+		}
+
+		public string id { get; set; }
+		public double percentCompleted { get; set; }
+		public bool completed => false;
+		public bool hidden => false;
 	}
 }
 

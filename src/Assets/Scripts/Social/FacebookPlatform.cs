@@ -184,21 +184,24 @@ namespace Assets.Scripts.Social {
         }
 
         public void LoadAchievements(Action<IAchievement[]> callback) {
-            // Graph API request for this app's achievements. On success the ids are only logged.
-            // The callback is called only on error, with null.
+            // Graph API request for this app's achievements. On success the callback gets one
+            // achievement per id, with no progress; on error it gets null.
             FB.API("/" + FB.AppId + "/achievements", HttpMethod.GET, fbResult => {
                 if (fbResult.Error == null) //no errors
                 {
                     var resultDict = fbResult.ResultDictionary;
                     List<object> resultDataArray = resultDict["data"] as List<object>;
                     Debug.Log("Achievements: " + resultDataArray.Count);
+                    var achievements = new List<IAchievement>();
                     foreach (var item in resultDataArray) {
                         var itemDict = item as Dictionary<string, object>;
                         if (itemDict.ContainsKey("id")) {
                             Debug.Log("Ach:" + itemDict["id"].ToString());
+                            achievements.Add(new UnityEngine.SocialPlatforms.Impl.Achievement(itemDict["id"].ToString(), 0));
                             continue;
                         }
                     }
+                    callback(achievements.ToArray());
                 } else {
                     callback(null);
                 }
