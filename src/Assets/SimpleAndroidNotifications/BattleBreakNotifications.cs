@@ -76,6 +76,8 @@ namespace Assets.SimpleAndroidNotifications
                 ZenleRix.Singleton<UserProfileManager>.instance.OnClaimedFreeCoins -= OnClaimedFreeCoins;
             }
             PlayFabLoginCalls.OnFBLinkSuccess -= OnFBLogin;
+            if (ZenleRix.Singleton<NotificationManager>.instance != null)
+                ZenleRix.Singleton<NotificationManager>.instance.OnSchedule -= OnSchedule;
         }
 
         private void OnFBLogin()
@@ -92,7 +94,8 @@ namespace Assets.SimpleAndroidNotifications
         }
         /// <summary>
         /// Picks one of four localized variants, keys like Notification.Daily0..3 or
-        /// Notification.FB_Daily0..3; the FB text receives the display name as {0}.
+        /// Notification.FB_Daily0..3; the FB text receives the current profile's display name as
+        /// {0}, the profile IsFBActive checked.
         /// </summary>
         private string GetRandomNotification(NotificationType type, bool useFacebookk)
         {
@@ -100,7 +103,7 @@ namespace Assets.SimpleAndroidNotifications
             if (useFacebookk)
             {
                 string text = LocalizationService.Instance.Get("Notification.FB_" + type.ToString() + UnityEngine.Random.Range(0, 4));
-                return string.Format(text, currentProfile.DisplayName);
+                return string.Format(text, UserProfile.Current.DisplayName);
             }
             return LocalizationService.Instance.Get("Notification." + type.ToString() + UnityEngine.Random.Range(0, 4));
         }
