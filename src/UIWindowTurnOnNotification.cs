@@ -74,7 +74,7 @@ public class UIWindowTurnOnNotification : UIWindow
 
     public void OnTurnOnClick()
     {
-        var iosVersion = new Version();
+        var iosVersion = Application.platform == RuntimePlatform.IPhonePlayer ? new Version(UnityEngine.iOS.Device.systemVersion) : new Version();
         string s = iosVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
 
         Application.OpenURL(s);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application, Debug and SystemInfo (engine): platform from GAME_PLATFORM, logs to the console, device values from the device folder (GAME_DEVICE_DIR).
+// Stand-in for Unity's Application, Debug, SystemInfo and iOS.Device (engine): platform from GAME_PLATFORM, logs to the console, device values from the device folder (GAME_DEVICE_DIR).
 using System;
 using System.IO;
 
@@ -188,5 +188,14 @@ namespace UnityEngine
 		public static int systemMemorySize => 4096;
 
 		internal static void Reset() { s_deviceId = null; }
+	}
+}
+
+namespace UnityEngine.iOS
+{
+	/// <summary>The iOS device: its system version, the one SystemInfo.operatingSystem names.</summary>
+	public static class Device
+	{
+		public static string systemVersion => "12.0";
 	}
 }
