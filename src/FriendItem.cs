@@ -237,10 +237,12 @@ public class FriendItem : Foundation.Databinding.ObservableObject, IComparable
                 break;
             }
 
+            www.Dispose();
             yield return new WaitForSeconds(2);
         }
 
         Picture = www.texture.ToSprite();
+        www.Dispose();
         NotifyProperty("Picture", Picture);
     }
 
