@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Managers;
 using Assets.ZenleRix;
+using PlayFab.StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +145,76 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void With_no_challenges_stored_the_friends_last_login_still_arrives()
+	{
+		SignIn("Bob", newBackend: true);
+		var alice = SignIn("Alice");
+		EditAccount(UserProfile().PlayFabId, a => a.ReadOnlyData.Remove("Challenges"));
+		SignIn("Alice", device: alice);
+		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendItems[0].LastOnlineTime > DateTime.UtcNow.AddHours(-1), 5));
+	}
+
+	[Fact]
+	public void A_stored_challenge_from_a_player_not_among_the_friends_is_dropped_and_a_friends_challenge_still_pops_up()
+	{
+		SignIn("Bob", newBackend: true);
+		string bobId = UserProfile().PlayFabId;
+		var alice = SignIn("Alice");
+		string aliceId = UserProfile().PlayFabId;
+		EditAccount(aliceId, a => a.ReadOnlyData["Challenges"] = "[{\"PlayerId\":\"0000000000000000\",\"ArenaId\":\"rookie\",\"CreatedAt\":\"" + DateTime.UtcNow.ToString("o") + "\"}]");
+		SignIn("Alice", device: alice);
+		Assert.True(Game.RunUntil(() => Assets.Scripts.Multiplayer.NetworkManager.instance.FriendsClient.IsConnectedToLobby && Backend.GetAccount(aliceId).PushDeviceToken != null));
+		EditAccount(aliceId, a => a.PendingPushes.Add(new PendingPush { Message = "Bob challenges you!", Data = { { "FromId", bobId }, { "ArenaId", "rookie" } } }));
+		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.ArenaChallengePopUp) && popUp.Text.Contains("Bob") && popUp.Text.Contains("offline"), 10));
+	}
+
+	[Fact]
+	public void An_invitation_saved_in_another_culture_still_expires()
+	{
+		var alice = SignIn("Alice", newBackend: true);
+		var culture = CultureInfo.CurrentCulture;
+		try
+		{
+			// Dan was invited four minutes ago (expired) on a phone set to Thai.
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			var invitation = new InvitationLog.Invitation { Names = new[] { "Dan Reed" }, invitationTime = DateTime.UtcNow.AddMinutes(-4) };
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			PlayerPrefs.SetString("FB_INVITATIONS", JsonUtility.ToJson(new InvitationLog.InvitationContainer { invitations = new List<InvitationLog.Invitation> { invitation } }));
+			SignIn("Alice", device: alice);
+			Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.InvitableFriendsInitialized, 5));
+			Assert.False(FacebookFriendsManager.instance.InvitableFriendItems.Single(f => f.Name == "Dan Reed").Invited);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
+	public void The_friends_window_searched_before_Facebook_was_linked_shows_every_friend_when_opened_after()
+	{
+		SignIn("Bob", newBackend: true);
+		Environment.SetEnvironmentVariable("GAME_FB_USER", "Alice");
+		Facebook.Unity.FB.LogOut();
+		Game.Start(newBackend: false);
+		Assert.True(Game.RunUntil(() => GameManager.instance.IsInitialized));
+		LoginManager.instance.UseGuestToLogin = true;
+		UserProfile().Settings.TutorialEnded = 1;
+		GameManager.instance.CheckIfGoToMainMenu();
+		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu));
+		Game.Command("click UIScreenMainMenu.OnFriendsClick");
+		Game.Command("type B");
+		Game.Command("click UIWindowFacebookFriends.OnBackButtonClick");
+		Game.Command("click UIScreenMainMenu.OnFacebookLoginClick");
+		Game.Command("click UIWindowFacebookLogin.OnButtonClick");
+		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendsInitialized && FacebookFriendsManager.instance.InvitableFriendsInitialized));
+
+		Game.Command("click UIScreenMainMenu.OnFriendsClick");
+		var window = Game.Window<UIWindowFacebookFriends>(UIWindowId.FacebookFriends);
+		Assert.True(Game.RunUntil(() => window.IsInitialized));
+		var shown = window.GetComponentsInChildren<Foundation.Databinding.BindingContext>().Select(c => c.DataInstance).OfType<FriendItem>();
+		Assert.Equal(new[] { "Bob Stone", "Anna Kowalska", "Beatriz Costa", "Dan Reed" }, shown.Select(f => f.Name));
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts
@@ -179,6 +251,15 @@ public class FriendsTests : IDisposable
 		Assert.Equal("challenge 1", queue.Dequeue());
 		Assert.Equal("challenge 2", queue.Dequeue());
 		Assert.True(queue.IsEmpty());
+	}
+
+	private static void EditAccount(string playFabId, Action<Account> edit)
+	{
+		using (var tx = new BackendTransaction(Backend.Folder))
+		{
+			edit(tx.Get(playFabId));
+			tx.Commit();
+		}
 	}
 
 	private static Assets.Scripts.User.UserProfile UserProfile()
