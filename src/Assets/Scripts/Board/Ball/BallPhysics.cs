@@ -58,7 +58,7 @@ namespace Assets.Scripts.Board.Ball
                     Debug.LogError("no collision for ball");
                 }
 
-                targetElement = targetCollider.GetComponent<IBoardElement>();
+                targetElement = targetCollider != null ? targetCollider.GetComponent<IBoardElement>() : null;
                 position = hit.centroid;
                 nextDirection = direction;
                 HitNormal = hit.normal;
@@ -118,6 +118,8 @@ namespace Assets.Scripts.Board.Ball
             if (Target != null)
             {
                 Last10Colliders.Enqueue(Target.targetCollider);
+                if (Last10Colliders.Count > 10)
+                    Last10Colliders.Dequeue();
                 currentDirection = Target.nextDirection;
                 CurrentPosition = Target.position;
                 lastCollider = Target.targetCollider;
