@@ -90,6 +90,10 @@ namespace Assets.Scripts
                     Debug.LogError("Time Provider can't be changed in middle of game");
                 }
 
+                // The turn's start and end move to the new time base, keeping the time left.
+                float shift = value.CurrentTime - _timeProvider.CurrentTime;
+                lastTurnStartedAt += shift;
+                endTurnTime += shift;
                 _timeProvider = value;
                 // Providers use different time bases, so the game start is re-read from the new
                 // one.
