@@ -67,15 +67,15 @@ namespace Assets.Scripts.Multiplayer
         {
             _friendsClient.Init(UserProfile.Current);
 
-            // With no region chosen yet it goes through the name server; once one is set it always
-            // connects to the "eu" master, whatever the value.
+            // With no region chosen yet it goes through the name server; once one is set it
+            // connects to that region's master.
             if (CurrentGameRegion == null)
             {
                 _friendsClient.ConnectToNameServer();
             }
             else
             {
-                _friendsClient.ConnectToRegionMaster("eu");
+                _friendsClient.ConnectToRegionMaster(CurrentGameRegion);
             }
         }
 
