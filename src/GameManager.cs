@@ -599,7 +599,11 @@ public class GameManager : Singleton<GameManager>
         var resultWindow = UIWindowManager.GetInstance.GetWindow<UIWindowGameResult>(UIWindowId.GameResult);
         resultWindow.Initialize(GameInfo, experience);
 
+        // The window is reused and a close without Close keeps its listeners, so these are
+        // taken off before they are added.
+        resultWindow.onBackButtonClick -= GoBackToMainMenu;
         resultWindow.onBackButtonClick += GoBackToMainMenu;
+        resultWindow.onRematchClick -= OnRematchClick;
         resultWindow.onRematchClick += OnRematchClick;
         resultWindow.Open();
     }

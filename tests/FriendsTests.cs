@@ -143,6 +143,27 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void A_challenge_started_over_the_result_window_leaves_the_next_result_window_one_back_handler()
+	{
+		var bob = AliceWithBob(out string aliceId);
+		Assert.True(Game.RunUntil(() => bob.Step() && FacebookFriendsManager.instance.FriendItems[0].IsOnline));
+		GameManager.instance.PlayWithBot();
+		LoseToTheResultWindow();
+		bob.Send(11, aliceId, "rookie");
+		var popUp = Game.Window<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
+		Assert.True(Game.RunUntil(() => bob.Step() && Game.IsOpen(UIWindowId.ArenaChallengePopUp) && popUp.Text.Contains("accepted")));
+		Game.Command("click UIWindowArenaChallengePopUp.OnAcceptChallengeClick");
+		Assert.True(Game.RunUntil(() => bob.Step() && Game.Screen() == UIScreenId.SearchingOpponent));
+		bob.Disconnect();
+		Game.Command("click UIScreenSearchingOpponent.OnPlayWithBotClick");
+		LoseToTheResultWindow();
+		int menus = 0;
+		ZenleRix.GameStateManager.instance.onStateChanged += state => menus += state == ZenleRix.GameStateType.MainMenu ? 1 : 0;
+		Game.Command("click UIWindowGameResult.OnBackButtonClick");
+		Assert.Equal(1, menus);
+	}
+
+	[Fact]
 	public void Google_Play_signs_out_from_the_profile_and_links_again_from_the_menu()
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // as a new process starts
@@ -210,6 +231,15 @@ public class FriendsTests : IDisposable
 		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu && UserProfile().FacebookLinked));
 		Assert.True(Game.RunUntil(() => FacebookFriendsManager.instance.FriendsInitialized));
 		return Game.DeviceDir;
+	}
+
+	private static void LoseToTheResultWindow()
+	{
+		Assert.True(Game.RunUntil(() => GameManager.instance.gameState == GameManager.GameState.game, 40));
+		GameManager.instance.GameOver(GameManager.instance.LocalPlayer.Type, GameResultType.Loser);
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResultMessage)));
+		Game.Command("click UIWindowGameResultMessage.OnCloseButtonClick");
+		Assert.True(Game.RunUntil(() => Game.IsOpen(UIWindowId.GameResult)));
 	}
 
 	/// <summary>Alice signed in after Bob's first run, and Bob's friends connection from another copy of the game.</summary>
