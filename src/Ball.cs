@@ -181,7 +181,7 @@ public class Ball : MonoBehaviour {
                 sprite.color.r,
                 sprite.color.g,
                 sprite.color.b,
-                0.9f * (Life - bricksHits) / (Life) + 0.1f);
+                0.9f * Mathf.Max(Life - bricksHits, 0) / (Life) + 0.1f);
         }
 
         // Worn-out balls are destroyed unless the mode grants unlimited ball life.

@@ -9,6 +9,7 @@ public class UITutorial : Foundation.Databinding.ObservableBehaviour
 {
 	private bool _isVisible = true;
 	private bool _isShowing = true;
+	private int _shownInstantFrame;
 	public bool IsVisible
 	{
 		get { return _isVisible; }
@@ -17,8 +18,9 @@ public class UITutorial : Foundation.Databinding.ObservableBehaviour
 	
 	public void Update()
 	{
-		// While a hint is pending or shown, any tap dismisses it and cancels the delayed show.
-		if (Input.GetMouseButtonDown(0) && _isShowing)
+		// While a hint is pending or shown, any tap dismisses it and cancels the delayed show; the
+		// tap that showed it at once is not one of them.
+		if (Input.GetMouseButtonDown(0) && _isShowing && Time.frameCount != _shownInstantFrame)
 		{
 			Hide();
 		}
@@ -45,6 +47,8 @@ public class UITutorial : Foundation.Databinding.ObservableBehaviour
 		Hide();
 		gameObject.SetActive(true);
 		IsVisible = true;
+		_isShowing = true;
+		_shownInstantFrame = Time.frameCount;
 	}
 	
 	private IEnumerator DelayedShow()

@@ -315,6 +315,35 @@ public class BoardTests
 		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu));
 	}
 
+	[Fact]
+	public void A_ball_past_its_life_in_the_unlimited_life_mode_keeps_the_least_alpha()
+	{
+		BoardReady();
+		GM.mode = GameModes.UnlimitedBallsLife;
+		var ball = Fly(new Vector3(-1f, 1f, 0f).normalized);
+		ball.Life = 1;
+		var sprite = ball.GetComponentInChildren<SpriteRenderer>();
+		float least = 1;
+		Assert.True(Game.RunUntil(() => { if (ball != null) least = Mathf.Min(least, sprite.color.a); return ball == null; }, 30));
+		Assert.Equal(0.1f, least, 3);
+	}
+
+	[Fact]
+	public void Three_taps_without_aiming_show_the_hint_and_the_next_tap_hides_it()
+	{
+		BoardReady();
+		var hint = UIScreenManager.instance.GetScreen<UIScreenInGame>(UIScreenId.InGame).Tutorial;
+		for (int i = 0; i < 3; i++)
+		{
+			Game.Command("press 540 700");
+			Game.Command("release 540 700");
+		}
+		Assert.True(hint.IsVisible);
+		Game.Command("press 100 1800");
+		Game.Command("release 100 1800");
+		Assert.False(hint.IsVisible);
+	}
+
 	// ---- helpers ----
 
 	static bool MyTurn()
