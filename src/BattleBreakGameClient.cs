@@ -359,7 +359,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
         
         while (ZenleRix.GameStateManager.Current.Type != ZenleRix.GameStateType.PlayingGameplay &&
                ZenleRix.GameStateManager.Current.Type != ZenleRix.GameStateType.AfterGameplay &&
-               (NetworkGame.instance != null && NetworkGame.instance.localPlayer.Info.Rematch == Rematch.No))
+               (NetworkGame.instance != null && NetworkGame.instance.localPlayer.Info.Rematch == Rematch.None))
         {
             yield return new WaitForEndOfFrame();
         }

@@ -264,6 +264,8 @@ public class NetworkGame : Singleton<NetworkGame>
     {
         base.OnDestroy();
         isOnline = false;
+        if (GameStateManager.instance != null)
+            GameStateManager.instance.onStateChanged -= OnStateChanged;
         if (photonBackGroundService != null)
             photonBackGroundService.Interrupt();
     }

@@ -71,6 +71,12 @@ public class PlayingGameplayState : GameState
     {
         // The loop sound is stopped before the base exit so it does not carry into the next state.
         SoundManager.instance.StopLoop();
+        // The players stay for the next match, so the recorder stops listening to their shots.
+        if (recorder != null)
+        {
+            GameManager.instance.BottomPlayer.shootHandler.onMadeShoot -= recorder.ShootHandlerOnOnMadeShoot;
+            GameManager.instance.TopPlayer.shootHandler.onMadeShoot -= recorder.ShootHandlerOnOnMadeShoot;
+        }
         base.Exit();
     }
 }
@@ -107,7 +113,7 @@ sealed class BattleRecorder
         ArenaSkinId = ArenaSkinManager.instance.currentSkin.id;
     }
 
-    private void ShootHandlerOnOnMadeShoot(float angle, PlayerType type)
+    internal void ShootHandlerOnOnMadeShoot(float angle, PlayerType type)
     {
         shoots.Add(new Shoot() {angle = angle, player = type});
         Save();

@@ -145,13 +145,14 @@ namespace Assets.Scripts
 
         private void OnClickOK()
         {
-            // Order matters: logic is cleared and the state switched before the tutorial network
-            // client disconnects, then FireFirstMatch and HasPassed are set for the real match.
+            // Order matters: HasPassed is set before the state switch so leaving is not logged as
+            // a skip; logic is cleared and the state switched before the tutorial network client
+            // disconnects, then FireFirstMatch is set for the real match.
+            HasPassed = true;
             gameManager.ClearLogic();
             GameStateManager.GoToState(GameStateType.SearchingOpponent);
             NetworkGame.instance.client.Disconnect();
             FireFirstMatch = true;
-            HasPassed = true;
 
             AnalyticsManager.LogGamePlay("TutorialEnd", "time", (long)timer.TotalTime);
             // Subscribed after the state switch, so the first change it sees is the one leaving
