@@ -10,7 +10,8 @@ public class EmoticonSelectionPanel : MonoBehaviour
 	public void Show()
 	{
 		// Alpha is zero while active so the panel stays invisible until the slide starts on the
-		// next frame.
+		// next frame. A hide slide still running is stopped, so it cannot deactivate the panel.
+		LeanTween.cancel(base.gameObject);
 		GetComponent<CanvasGroup>().alpha = 0f;
 		base.gameObject.SetActive(value: true);
 		StartCoroutine(ShowCoroutine());
@@ -34,7 +35,7 @@ public class EmoticonSelectionPanel : MonoBehaviour
 	public void Hide()
 	{
 		// This runs the reverse slide, and the panel is deactivated only when the tween completes.
-		LeanTween.value(0f, Rect.sizeDelta.y, 0.4f).setEaseInOutCubic().setOnUpdate(SetAnchoredPosition).setOnComplete(delegate
+		LeanTween.value(base.gameObject, SetAnchoredPosition, 0f, Rect.sizeDelta.y, 0.4f).setEaseInOutCubic().setOnComplete(delegate
 		{
 			base.gameObject.SetActive(value: false);
 		});

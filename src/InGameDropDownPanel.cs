@@ -18,8 +18,9 @@ public class InGameDropDownPanel : MonoBehaviour
         // arrived.
         SetInteractable(false);
 
-        // Snapping to the start point first means a reopen during a close slide restarts from a
-        // known position.
+        // A close slide still running is stopped, and snapping to the start point means a reopen
+        // during it restarts from a known position.
+        LeanTween.cancel(_buttonPanel.gameObject);
         _buttonPanel.position = DropDownPanelInPos.position;
         LeanTween.move(_buttonPanel.gameObject, DropDownPanelOutPos.position, 0.5f).setEaseInOutCubic().setOnComplete(() =>
         {
