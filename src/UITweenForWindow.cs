@@ -158,10 +158,10 @@ public class UITweenForWindow : MonoBehaviour
             .setEase(_closeTweenInfo.Easing)
             .setOnComplete(delegate ()
         {
-            // Deactivate first; IsTweening is cleared afterwards, still while the tween is
-            // complete.
-            window.CloseInstantly();
+            // Clear the flag before closing so a hidden-event listener may reopen the window with
+            // its tween.
             window.IsTweening = false;
+            window.CloseInstantly();
         });
     }
 
