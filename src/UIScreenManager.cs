@@ -44,9 +44,9 @@ public class UIScreenManager : ZenleRix.Singleton<UIScreenManager>
 	
 	protected void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.Escape))
+		// Escape does nothing before the first GoTo sets a current screen.
+		if (Input.GetKeyDown(KeyCode.Escape) && _currentScreen != null)
 		{
-			// This throws if Escape is pressed before the first GoTo sets a current screen.
 			CurrentScreen.OnBackButtonPress();
 		}
 	}
