@@ -26,6 +26,8 @@ public class CameraRatioControl : MonoBehaviour
     void ResizeCamera(Camera camera)
     {
         float targetRatio = (float)Screen.width / (float)Screen.height;
+        // Full screen unless a letterbox or pillarbox below applies.
+        camera.rect = new Rect(0, 0, 1, 1);
         // Letterbox: for example, a 9:19.5 screen gives about 0.46/0.5625, or 0.82. So the view is
         // 82 percent tall and centred at y 0.09.
         float portraitRatio = targetRatio / minRatio;

@@ -44,7 +44,9 @@ public class IntermittentVisibility : MonoBehaviour
 
     void OnEnable()
     {
-        // Unity stops coroutines on disable, so each enable starts a fresh cycle.
+        // Unity stops coroutines on disable, so each enable restores the alpha and starts a fresh
+        // cycle.
+        canvasRenderer.SetAlpha(originalAlpha);
         StartCoroutine(StartEffect());
     }
 }

@@ -43,4 +43,12 @@ public class ShakingEffect :  MonoBehaviour{
         originalPosition = rectTransform.anchoredPosition;
         StartCoroutine(StartEffect());
     }
+
+    void OnDisable()
+    {
+        // Stops the shaking (a disabled component's coroutine would run on) and goes back to the base
+        // position, so the next enable does not take a shaken offset as its base.
+        StopAllCoroutines();
+        rectTransform.anchoredPosition = originalPosition;
+    }
 }
