@@ -103,6 +103,18 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void A_challenge_match_started_in_an_arena_this_build_lacks_searches_in_the_current_arena()
+	{
+		var bob = AliceWithBob(out string aliceId);
+		Assert.True(Game.RunUntil(() => bob.Step() && FacebookFriendsManager.instance.FriendItems[0].IsOnline));
+		// Bob's newer build has an arena Alice's lacks.
+		bob.Send(12, aliceId, "legend", "challenge-room");
+		Assert.True(Game.RunUntil(() => bob.Step() && ZenleRix.GameStateManager.Current.Type == ZenleRix.GameStateType.SearchingOpponent, 5));
+		Assert.Equal("rookie", ArenaManager.instance.CurrentArena.Id);
+		bob.Disconnect();
+	}
+
+	[Fact]
 	public void A_hidden_friend_gets_no_live_challenge_but_the_start_of_one_they_accepted()
 	{
 		var bob = AliceWithBob(out string aliceId, bobVisible: false);
@@ -243,10 +255,10 @@ public class FriendsTests : IDisposable
 
 		public ExitGames.Client.Photon.Hashtable Got(byte code) { return _got.TryGetValue(code, out var c) ? c : null; }
 
-		public void Send(byte code, string to, string arena)
+		public void Send(byte code, string to, string arena, string room = null)
 		{
 			var target = CurrentRoom.Players.Values.First(p => p.CustomProperties["pfid"] as string == to);
-			OpRaiseEvent(code, new ExitGames.Client.Photon.Hashtable { { "from", _id }, { "arena", arena } }, true,
+			OpRaiseEvent(code, new ExitGames.Client.Photon.Hashtable { { "from", _id }, { "arena", arena }, { "room", room } }, true,
 				new ExitGames.Client.Photon.LoadBalancing.RaiseEventOptions { TargetActors = new[] { target.ID } });
 		}
 

@@ -54,11 +54,11 @@ namespace Assets.Scripts.Managers
         }
 
         /// <summary>
-        /// An unknown id yields null, which the setter then dereferences.
+        /// An unknown id, such as an arena this build does not have, keeps the current arena.
         /// </summary>
         public void SetCurrent(string id)
         {
-            CurrentArena = Arenas.FirstOrDefault(item => item.Id == id);
+            CurrentArena = Arenas.FirstOrDefault(item => item.Id == id) ?? CurrentArena;
         }
 
         private void OnGameInitialized()
