@@ -47,6 +47,8 @@ public class  GameGoliathWebGL : GoliathManager
     {
         // The session id is created once at Start and never renewed here.
         sessionId = "session_" + System.DateTime.Now.Ticks;
+        // The device's id, which also names the guest account on this platform.
+        this.user_id = SystemInfo.deviceUniqueIdentifier;
         SetUserId(this.user_id);
         this.SetSessionId(this.sessionId);
 	}

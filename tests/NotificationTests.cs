@@ -142,12 +142,12 @@ public class NotificationTests : IDisposable
 	}
 
 	[Fact]
-	public void The_analytics_test_panel_buttons_start_goliath_and_post_an_event()
+	public void The_analytics_test_panel_buttons_start_goliath_and_post_an_event_under_the_devices_id()
 	{
 		Game.StartInMenu();
 		var output = Printed(() => { Game.Command("gui StopGoliath"); Game.Command("gui StartGoliath"); Game.Command("gui AddEvent"); });
 		Assert.Contains("[Goliath] stop", output);
-		Assert.Contains("[Goliath] event init {country=IT, wallet_nuggets=12, wallet_passes=34", output);
+		Assert.Contains("[Goliath] event init {country=IT, wallet_nuggets=12, wallet_passes=34, user_id=" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "_", output);
 	}
 
 	[Fact]
