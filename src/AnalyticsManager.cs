@@ -295,9 +295,9 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         }
         catch (Exception exception)
         {
-            // This error log comes back through ApplicationOnLogMessageReceived and is itself
-            // reported as an Error event.
-            Debug.LogError(exception);
+            // Logged as an exception, not an error, so it does not come back through
+            // ApplicationOnLogMessageReceived as another Error event that would fail the same way.
+            Debug.LogException(exception);
         }
         
     }
