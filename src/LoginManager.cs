@@ -126,6 +126,8 @@ public class LoginManager : Singleton<LoginManager>
         UseFacebookToLogin = false;
         UseGuestToLogin = false;
         FB.LogOut();
+        if (callback != null)
+            callback(new UnlinkFacebookAccountResult());
         ReloadGame();
     }
 
@@ -201,7 +203,8 @@ public class LoginManager : Singleton<LoginManager>
 
         if (window.IsTweening)
             StartCoroutine(WaitToOpenConfirmation(window));
-        window.Open();
+        else
+            window.Open();
     }
 
     private IEnumerator WaitToOpenConfirmation(UIWindowConfirmation window)
