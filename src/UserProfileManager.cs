@@ -40,7 +40,7 @@ public class UserProfileManager : Singleton<UserProfileManager>
     }
     private object OpenSettings(string[] args)
     {
-        Version systemVersion = new Version();
+        Version systemVersion = new Version(System.Text.RegularExpressions.Regex.Match(SystemInfo.operatingSystem, @"\d+\.\d+").Value);
         var message = args.Length > 1 ? args[1] : systemVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
         Debug.Log("the settings url is:" + message);
         Application.OpenURL(message);
@@ -186,7 +186,7 @@ public class UserProfileManager : Singleton<UserProfileManager>
             // snapshot.
             PlayerPrefs.SetString(OfflineManager.DataSetKey.UserProfile1.ToString(), PlayFab.Json.PlayFabSimpleJson.SerializeObject(result));
 
-            if (CurrentUser.DisplayName.IsNullOrWhiteSpace())
+            if (result.InfoResultPayload.AccountInfo.TitleInfo.DisplayName.IsNullOrWhiteSpace())
             {
                 TrySetUsernameForUser();
             }
