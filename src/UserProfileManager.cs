@@ -40,7 +40,7 @@ public class UserProfileManager : Singleton<UserProfileManager>
     }
     private object OpenSettings(string[] args)
     {
-        Version systemVersion = new Version(System.Text.RegularExpressions.Regex.Match(SystemInfo.operatingSystem, @"\d+\.\d+").Value);
+        Version systemVersion = Application.platform == RuntimePlatform.IPhonePlayer ? new Version(UnityEngine.iOS.Device.systemVersion) : new Version();
         var message = args.Length > 1 ? args[1] : systemVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
         Debug.Log("the settings url is:" + message);
         Application.OpenURL(message);
