@@ -205,13 +205,7 @@ public class FriendsTests : IDisposable
 	{
 		SignIn("Bob", newBackend: true);
 		Environment.SetEnvironmentVariable("GAME_FB_USER", "Alice");
-		Facebook.Unity.FB.LogOut();
-		Game.Start(newBackend: false);
-		Assert.True(Game.RunUntil(() => GameManager.instance.IsInitialized));
-		LoginManager.instance.UseGuestToLogin = true;
-		UserProfile().Settings.TutorialEnded = 1;
-		GameManager.instance.CheckIfGoToMainMenu();
-		Assert.True(Game.RunUntil(() => Game.Screen() == UIScreenId.MainMenu));
+		Game.StartInMenu(newBackend: false);
 		Game.Command("click UIScreenMainMenu.OnFriendsClick");
 		Game.Command("type B");
 		Game.Command("click UIWindowFacebookFriends.OnBackButtonClick");

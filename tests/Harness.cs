@@ -37,9 +37,9 @@ public static class Game
 	}
 
 	/// <summary>A fresh player who has signed in, passed the tutorial and reached the main menu.</summary>
-	public static void StartInMenu()
+	public static void StartInMenu(bool newBackend = true)
 	{
-		Start();
+		Start(newBackend: newBackend);
 		Assert(RunUntil(() => GameManager.instance.IsInitialized), "signed in");
 		LoginManager.instance.UseGuestToLogin = true;
 		UserProfileManager.instance.CurrentUser.Settings.TutorialEnded = 1;
