@@ -11,8 +11,8 @@ namespace Assets.Scripts.User
     /// </summary>
     public abstract class PlayFabObservableContainer<T1, T2> : ObservableObject where T1 : struct, IConvertible
     {
-        static readonly string[] strings = Enum.GetNames(typeof(T1));
-        static readonly Func<T2, object>[] MainTypeToCustomTypeConverters = new Func<T2, object>[strings.Length];
+        static readonly string[] keyNames = Enum.GetNames(typeof(T1));
+        static readonly Func<T2, object>[] MainTypeToCustomTypeConverters = new Func<T2, object>[keyNames.Length];
 
         private Dictionary<string, T2> dataStore;
 
@@ -25,25 +25,25 @@ namespace Assets.Scripts.User
         {
             get
             {
-                T2 val;
+                T2 storedValue;
                 // Missing keys read as default(T2).
-                return dataStore.TryGetValue(strings[key.GetHashCode()], out val) ? val : default(T2);
+                return dataStore.TryGetValue(keyNames[key.GetHashCode()], out storedValue) ? storedValue : default(T2);
             }
             set
             {
-                string key2 = strings[key.GetHashCode()];
-                dataStore[key2] = value;
+                string keyName = keyNames[key.GetHashCode()];
+                dataStore[keyName] = value;
 
                 Func<T2, object> converter = MainTypeToCustomTypeConverters[key.GetHashCode()];
                 // Every write goes to the store and to the server before observers hear of it, and
                 // observers get the converted value when a converter is registered.
-                UpdateFieldOnServer(key2, value);
+                UpdateFieldOnServer(keyName, value);
 
-                NotifyProperty(key2, (converter == null ? value : converter(value)));
+                NotifyProperty(keyName, (converter == null ? value : converter(value)));
             }
         }
 
-        protected abstract void UpdateFieldOnServer(string statType, T2 val);
+        protected abstract void UpdateFieldOnServer(string key, T2 value);
 
         /// <summary>
         /// Converters are static, so they are shared by every container with the same type

@@ -160,7 +160,7 @@ namespace Assets.Scripts.User
             return DailyGiftClaimedTime.AddMinutes(cooldown) <= DateTime.UtcNow;
         }
 
-        protected override void UpdateFieldOnServer(string key, string val)
+        protected override void UpdateFieldOnServer(string key, string value)
         {
             // Read-only on the client: the cloud scripts make the same change on the server.
         }

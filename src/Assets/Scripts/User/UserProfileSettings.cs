@@ -241,7 +241,7 @@ namespace Assets.Scripts.User
             NotifyProperty("CurrentAvatar", _currentAvatar);
         }
 
-        protected override void UpdateFieldOnServer(string key, string val)
+        protected override void UpdateFieldOnServer(string key, string value)
         {
             // An offline profile belongs to no account, so its settings stay local.
             if (OfflineManager.OfflineMode)
@@ -251,7 +251,7 @@ namespace Assets.Scripts.User
 
             var request = new UpdateUserDataRequest
             {
-                Data = new Dictionary<string, string> { { key, val } }
+                Data = new Dictionary<string, string> { { key, value } }
             };
             PlayFabClientAPI.UpdateUserData(request, result => { }, PlayFabCalls.OnPlayFabCallbackError);
         }

@@ -45,7 +45,7 @@ namespace Assets.Scripts.User
             get { return this[PlayerStatType.Last_Login].FromUnixTimeMinutes(); }
         }
 
-        protected override void UpdateFieldOnServer(string statType, int val)
+        protected override void UpdateFieldOnServer(string statType, int value)
         {
             // Clients may not post statistics; StartGame and EndGame change them on the server.
         }
