@@ -10,26 +10,26 @@ namespace Assets.ZenleRix
         /// Sorts the list in place with a bubble sort. Suited to smaller lists with little sorting.
         /// </summary>
         /// <typeparam name="T">any C# class type</typeparam>
-        /// <param name="o">objectToSort</param>
-        public static void BubbleSort<T>(this IList<T> o)
+        /// <param name="list">objectToSort</param>
+        public static void BubbleSort<T>(this IList<T> list)
         {
             // A null list is left alone.
-            if (o == null)
+            if (list == null)
                 return;
 
-            for (int i = o.Count - 1; i >= 0; i--)
+            for (int i = list.Count - 1; i >= 0; i--)
             {
                 for (int j = 1; j <= i; j++)
                 {
-                    T o1 = o[j - 1];
-                    T o2 = o[j];
+                    T previous = list[j - 1];
+                    T current = list[j];
                     // Elements must implement the non-generic IComparable, or the cast throws
                     // InvalidCastException; a null element throws NullReferenceException.
-                    if (((IComparable)o1).CompareTo(o2) > 0)
+                    if (((IComparable)previous).CompareTo(current) > 0)
                     {
-                        // Removing o1 and reinserting it at j moves it one place right, past o2.
-                        o.Remove(o1);
-                        o.Insert(j, o1);
+                        // Removing previous and reinserting it at j moves it one place right, past current.
+                        list.Remove(previous);
+                        list.Insert(j, previous);
                     }
                 }
             }
