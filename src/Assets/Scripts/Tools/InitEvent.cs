@@ -13,26 +13,26 @@ namespace Assets.Scripts.Tools {
 		/// A null left side is replaced by a new, unfired instance, so "evt += h" still works but
 		/// logs an error.
 		/// </summary>
-		public static InitEvent operator +(InitEvent c1, Action x) {
-			if (c1 == null) {
-				c1 = new InitEvent();
+		public static InitEvent operator +(InitEvent initEvent, Action handler) {
+			if (initEvent == null) {
+				initEvent = new InitEvent();
 				Debug.LogError("InitEvent must be initialized");
 			}
-			if (c1.inited) {
-				x();
+			if (initEvent.inited) {
+				handler();
 			} else {
-				c1.onInit += x;
+				initEvent.onInit += handler;
 			}
-			return c1;
+			return initEvent;
 		}
 
 		/// <summary>
-		/// Returns c1 even when no handler is left, so "evt -= h" keeps the field and its fired
-		/// state. c1 must not be null.
+		/// Returns initEvent even when no handler is left, so "evt -= h" keeps the field and its fired
+		/// state. initEvent must not be null.
 		/// </summary>
-		public static InitEvent operator -(InitEvent c1, Action x) {
-			c1.onInit -= x;
-			return c1;
+		public static InitEvent operator -(InitEvent initEvent, Action handler) {
+			initEvent.onInit -= handler;
+			return initEvent;
 		}
 
 		public void FireEvents() {
@@ -54,22 +54,22 @@ namespace Assets.Scripts.Tools {
 		private bool inited = false;
 		private T param;
 
-		public static InitEvent<T> operator +(InitEvent<T> c1, Action<T> x) {
-			if (c1 == null) {
-				c1 = new InitEvent<T>();
+		public static InitEvent<T> operator +(InitEvent<T> initEvent, Action<T> handler) {
+			if (initEvent == null) {
+				initEvent = new InitEvent<T>();
 				Debug.LogError("InitEvent must be initialized");
 			}
-			if (c1.inited) {
-				x(c1.param);
+			if (initEvent.inited) {
+				handler(initEvent.param);
 			} else {
-				c1.onInit += x;
+				initEvent.onInit += handler;
 			}
-			return c1;
+			return initEvent;
 		}
 
-		public static InitEvent<T> operator -(InitEvent<T> c1, Action<T> x) {
-			c1.onInit -= x;
-			return c1;
+		public static InitEvent<T> operator -(InitEvent<T> initEvent, Action<T> handler) {
+			initEvent.onInit -= handler;
+			return initEvent;
 		}
 
 		/// <summary>
