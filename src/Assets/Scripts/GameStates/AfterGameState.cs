@@ -29,8 +29,8 @@ namespace Assets.Scripts.GameStates
             if (NetworkGame.isOnline)
                 yield break;
 
-            Func<bool> func = () => GameManager.GetInstance.BottomPlayer.Info.Rematch == BattleBreakGameClient.Rematch.None;
-            yield return new WaitWhile(func);
+            Func<bool> noRematchAnswerYet = () => GameManager.GetInstance.BottomPlayer.Info.Rematch == BattleBreakGameClient.Rematch.None;
+            yield return new WaitWhile(noRematchAnswerYet);
             yield return new WaitForSeconds(UnityEngine.Random.Range(0.5f, 1f));
 
             GameManager.GetInstance.TopPlayer.Info.Rematch = BattleBreakGameClient.Rematch.No;
