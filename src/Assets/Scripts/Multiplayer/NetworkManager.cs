@@ -99,9 +99,9 @@ namespace Assets.Scripts.Multiplayer
 
         public void ShowCantConnectToPhoton()
         {
-            UIWindowConfirmation confim = UIWindowManager.instance.GetWindow<UIWindowConfirmation>(UIWindowId.Confirmation);
-            confim.Initialize(UIWindowConfirmation.Options.Ok, Foundation.LocalizationService.Instance.Get("Text.Photon.CantConnect"), Foundation.LocalizationService.Instance.Get("Text.CantConnect"));
-            confim.Open();
+            UIWindowConfirmation confirmation = UIWindowManager.instance.GetWindow<UIWindowConfirmation>(UIWindowId.Confirmation);
+            confirmation.Initialize(UIWindowConfirmation.Options.Ok, Foundation.LocalizationService.Instance.Get("Text.Photon.CantConnect"), Foundation.LocalizationService.Instance.Get("Text.CantConnect"));
+            confirmation.Open();
         }
     }
 }
