@@ -60,13 +60,13 @@ namespace Assets.Scripts
             gameLogic.LocalPlayer.onMessageSend += LocalPlayerOnMessageSend;
         }
 
-        private void EnemyOnBallCollected(PlayerController playerController, int i)
+        private void EnemyOnBallCollected(PlayerController playerController, int ballCount)
         {
             // Plus bonuses left on both boards are counted. The emote only fires once none remain,
             // which means all were collected.
-            int youGotPlusBonus = playerController.rowsManager.GetObjectCount<PlusBonus>()
+            int plusBonusesLeft = playerController.rowsManager.GetObjectCount<PlusBonus>()
                                   + playerController.Enemy.rowsManager.GetObjectCount<PlusBonus>();
-            if (youGotPlusBonus == 0)
+            if (plusBonusesLeft == 0)
             {
                 Debug.LogError("Will show good nice shoot or hahaha");
                 if (UnityEngine.Random.value < 0.4f)
@@ -85,9 +85,9 @@ namespace Assets.Scripts
             }
         }
 
-        private void LocalPlayerOnIsAlerted(PlayerController enemy, bool b)
+        private void LocalPlayerOnIsAlerted(PlayerController enemy, bool isAlerted)
         {
-            if (b && UnityEngine.Random.value < 0.2f)
+            if (isAlerted && UnityEngine.Random.value < 0.2f)
             {
                 // Checked only after the 20 percent roll, so limited attempts come from alerts
                 // that pass it.
@@ -98,9 +98,9 @@ namespace Assets.Scripts
             }
         }
 
-        private void LocalPlayerOnMessageSend(string s)
+        private void LocalPlayerOnMessageSend(string message)
         {
-            if (reponseToTexts.Contains(s) && UnityEngine.Random.value < 0.4f)
+            if (reponseToTexts.Contains(message) && UnityEngine.Random.value < 0.4f)
             {
                 gameManager.StartCoroutine(WaitForTurnEndAndShow(THANKS));
             }
