@@ -97,13 +97,13 @@ namespace Assets.SimpleAndroidNotifications
         /// Notification.FB_Daily0..3; the FB text receives the current profile's display name as
         /// {0}, the profile IsFBActive checked.
         /// </summary>
-        private string GetRandomNotification(NotificationType type, bool useFacebookk)
+        private string GetRandomNotification(NotificationType type, bool useFacebook)
         {
 
-            if (useFacebookk)
+            if (useFacebook)
             {
-                string text = LocalizationService.Instance.Get("Notification.FB_" + type.ToString() + UnityEngine.Random.Range(0, 4));
-                return string.Format(text, UserProfile.Current.DisplayName);
+                string format = LocalizationService.Instance.Get("Notification.FB_" + type.ToString() + UnityEngine.Random.Range(0, 4));
+                return string.Format(format, UserProfile.Current.DisplayName);
             }
             return LocalizationService.Instance.Get("Notification." + type.ToString() + UnityEngine.Random.Range(0, 4));
         }
@@ -131,11 +131,11 @@ namespace Assets.SimpleAndroidNotifications
                 // claimed 10:00 with 240 gives 14:00. If that moment has already passed, a full
                 // cooldown from now is used.
                 int cooldown = InitDataManager.instance.initData.GameConfig.FreeGiftCooldown;
-                DateTime data = UserProfileManager.instance.CurrentUser.Data.FreeGiftClaimedTime;
-                data = data.AddMinutes(cooldown);
+                DateTime freeCoinsReadyTime = UserProfileManager.instance.CurrentUser.Data.FreeGiftClaimedTime;
+                freeCoinsReadyTime = freeCoinsReadyTime.AddMinutes(cooldown);
                 // The gap is worked out in UTC and then added to local Now, so only the interval
                 // carries over.
-                TimeSpan fireFreeCoinsTime = data - DateTime.UtcNow;
+                TimeSpan fireFreeCoinsTime = freeCoinsReadyTime - DateTime.UtcNow;
                 if (fireFreeCoinsTime < TimeSpan.Zero)
                 {
                     fireFreeCoinsTime = TimeSpan.FromMinutes(cooldown);
