@@ -59,22 +59,22 @@ namespace Assets.Scripts.Managers
             _manager = manager;
             var config = InitDataManager.instance.initData.GameConfig;
 
-            invitationTimeout = TimeSpan.FromSeconds((double) config.InvitationTimeout);
+            invitationTimeout = TimeSpan.FromSeconds(config.InvitationTimeout);
             Load();
             TryRemoveOld();
             foreach (var invitation in invitations)
             {
                 
-                foreach (var nn in invitation.Names)
+                foreach (var name in invitation.Names)
                 {
                     
                     // Matches by display name, so two friends with the same name are marked
                     // through the first match only.
-                    var item = _manager.InvitableFriendItems.FirstOrDefault(s => s.Name == nn);
+                    var item = _manager.InvitableFriendItems.FirstOrDefault(s => s.Name == name);
                     if (item != null)
                         item.Invited = true;
                     else
-                        Debug.Log("user not found " + nn);
+                        Debug.Log("user not found " + name);
                 }
             }
             // Only the oldest invitation is timed, since entries are appended in time order and
@@ -95,14 +95,14 @@ namespace Assets.Scripts.Managers
                 foreach (var invitation in old)
                 {
                     
-                    foreach (var nn in invitation.Names)
+                    foreach (var name in invitation.Names)
                     {
                         
-                        var item = _manager.InvitableFriendItems.FirstOrDefault(s => s.Name == nn);
+                        var item = _manager.InvitableFriendItems.FirstOrDefault(s => s.Name == name);
                         if (item != null)
                             item.Invited = false;
                         else
-                            Debug.Log("user not found " + nn);
+                            Debug.Log("user not found " + name);
                     }
 
                     invitations.Remove(invitation);
@@ -122,8 +122,8 @@ namespace Assets.Scripts.Managers
                     return;
                 // May be negative when already due; the wait then lasts about the 15-second margin
                 // or less.
-                var inLeft = first.invitationTime + invitationTimeout - DateTime.UtcNow;
-                _manager.StartCoroutine(Wait((float)inLeft.TotalSeconds));
+                var timeLeft = first.invitationTime + invitationTimeout - DateTime.UtcNow;
+                _manager.StartCoroutine(Wait((float)timeLeft.TotalSeconds));
             }
         }
 
