@@ -130,9 +130,7 @@ namespace Assets.Scripts.Board.Ball
         public BallHitInfo GetCurrentHitInfo()
         {
             var hit = GetNextHit();
-            var info = new BallHitInfo(hit, currentDirection);
-
-            return info;
+            return new BallHitInfo(hit, currentDirection);
         }
         /// <summary>
         /// Used when the chain must restart from a new point; it replaces the current target
@@ -144,7 +142,7 @@ namespace Assets.Scripts.Board.Ball
             return Target = GetCurrentHitInfo();
         }
 
-        private static int sentinel;
+        private static int missCount;
         /// <summary>
         /// Picks the nearest usable hit from a cast up to the board size; CircleCastNonAlloc
         /// returns hits sorted by distance, so the first accepted one wins.
@@ -216,8 +214,8 @@ namespace Assets.Scripts.Board.Ball
             // first normal hit.
             if (!found)
             {
-                sentinel++;
-                if (sentinel > 20)
+                missCount++;
+                if (missCount > 20)
                 {
                     Debug.DrawLine(CurrentPosition, CurrentPosition + (currentDirection * 10), Color.magenta, 10f);
                     Debug.LogError("no object to hit!!!");
@@ -238,7 +236,7 @@ namespace Assets.Scripts.Board.Ball
                         break;
                     }
                 }
-                if (!found && sentinel > 20)
+                if (!found && missCount > 20)
                 {
                     Debug.Break();
                     Debug.LogError("no object to hit!!! AGAIN!!!");
@@ -247,7 +245,7 @@ namespace Assets.Scripts.Board.Ball
             }
             else
             {
-                sentinel = 0;
+                missCount = 0;
             }
             return hit;
         }
