@@ -88,8 +88,8 @@ namespace Assets.Scripts.Social {
             Debug.Log("Activating FacebookPlatform...");
             // Social.Active is assigned only after Init returns. A delegate that runs
             // synchronously (SDK already initialized) still sees the previous Social.Active.
-            UnityEngine.Social.Active = Init((bool b) => {
-                if (b) {
+            UnityEngine.Social.Active = Init((bool initialized) => {
+                if (initialized) {
                     Debug.Log("FacebookPlatform activated");
                     initDelegate(true);
                 } else {
@@ -132,8 +132,8 @@ namespace Assets.Scripts.Social {
         /// The string part of the callback is always empty.
         /// </summary>
         public void Authenticate(ILocalUser user, Action<bool, string> callback) {
-            Authenticate(user, (b) => {
-                callback(b, string.Empty);
+            Authenticate(user, (success) => {
+                callback(success, string.Empty);
             });
         }
 
@@ -275,13 +275,13 @@ namespace Assets.Scripts.Social {
                 Debug.Log(string.Format("You have {0} friends on FB", fbLocalUser.friends.Length));
 
                 // Facebook ids of the friends, in the form PlayFab expects in FacebookIDs.
-                List<string> friendsNames = fbLocalUser.friends.Select(s => s.id).ToList();
+                List<string> friendIds = fbLocalUser.friends.Select(s => s.id).ToList();
 
                 // An empty list skips the PlayFab request. A failed friends load does nothing.
-                if (friendsNames.Count > 0) {
+                if (friendIds.Count > 0) {
                     // get PlayFab IDs based on the list of FB IDs.
                     GetPlayFabIDsFromFacebookIDsRequest request = new GetPlayFabIDsFromFacebookIDsRequest();
-                    request.FacebookIDs = friendsNames;
+                    request.FacebookIDs = friendIds;
 
                     PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs(request, GetPlayFabIDsFromFacebookIDsCallback,
                         PlayFabCalls.OnPlayFabCallbackError);
@@ -296,9 +296,9 @@ namespace Assets.Scripts.Social {
 
             // One AddFriend request is sent per match. Each failure goes to OnPlayFabCallbackError
             // on its own.
-            foreach (var play in result.Data) {
+            foreach (var linkedFriend in result.Data) {
                 AddFriendRequest request = new AddFriendRequest();
-                request.FriendPlayFabId = play.PlayFabId;
+                request.FriendPlayFabId = linkedFriend.PlayFabId;
                 PlayFabClientAPI.AddFriend(request, ResultCallback, PlayFabCalls.OnPlayFabCallbackError);
             }
 
