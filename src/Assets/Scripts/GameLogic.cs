@@ -184,9 +184,9 @@ namespace Assets.Scripts
 
 		private BotMessages botMessages;
 
-		private void onStateChanged(GameStateType obj)
+		private void onStateChanged(GameStateType state)
 		{
-			if (obj != GameStateType.PlayingGameplay)
+			if (state != GameStateType.PlayingGameplay)
 			{
 				End();
 				ZenleRix.Singleton<GameStateManager>.instance.onStateChanged -= onStateChanged;
@@ -271,7 +271,7 @@ namespace Assets.Scripts
 				phase = (GamePhase)((int)phase + 1);
 		}
 
-		private void ShootHandlerOnMadeShoot(float f, PlayerType playerType)
+		private void ShootHandlerOnMadeShoot(float angle, PlayerType playerType)
 		{
 			if (CurrentPlayer.Type == playerType && phase == GamePhase.WaitForShoot)
 			{
@@ -359,9 +359,9 @@ namespace Assets.Scripts
 			CurrentPlayer = CurrentPlayer.Type == BottomPlayer.Type ? TopPlayer : BottomPlayer;
 		}
 
-		protected void SetActiveInput(bool b)
+		protected void SetActiveInput(bool isActive)
 		{
-			CurrentPlayer.shootHandler.enabled = b;
+			CurrentPlayer.shootHandler.enabled = isActive;
 		}
 
 		protected virtual void End()

@@ -99,7 +99,7 @@ namespace Assets.Scripts
             GameManager.instance.onTurnChanged += OnTurnChange;
         }
 
-        private void OnTurnChange(PlayerType obj)
+        private void OnTurnChange(PlayerType playerType)
         {
             if (CurrentWave == 1)
             {
@@ -110,7 +110,7 @@ namespace Assets.Scripts
             }
             if (CurrentWave == 2)
             {
-                if (obj == PlayerType.Top)
+                if (playerType == PlayerType.Top)
                 {
                     UIWindowConfirmation window = UIWindowManager.instance.GetWindow<UIWindowConfirmation>(UIWindowId.Confirmation);
                     window.Initialize(UIWindowConfirmation.Options.Ok,
@@ -136,8 +136,8 @@ namespace Assets.Scripts
                     {
                         brick.onHit += OnHitEnemyBlockInSecondMove;
                     }
-                    var go = Object.Instantiate(Resources.Load<GameObject>("TutorialArrow"), bricks.FirstOrDefault().transform.position, Quaternion.identity);
-                    Object.Destroy(go, 4f);
+                    var arrow = Object.Instantiate(Resources.Load<GameObject>("TutorialArrow"), bricks.FirstOrDefault().transform.position, Quaternion.identity);
+                    Object.Destroy(arrow, 4f);
 
                 }
             }
@@ -169,7 +169,7 @@ namespace Assets.Scripts
             GameStateManager.instance.onStateChange -= OnStateChange;
         }
 
-        private void OnMadeShootFirstMove(float f, PlayerType playerType)
+        private void OnMadeShootFirstMove(float angle, PlayerType playerType)
         {
             tutorialUI.Tutorialtext = string.Empty;
         }
@@ -197,17 +197,17 @@ namespace Assets.Scripts
                 tutorialUI.Tutorialtext = LocalizationService.Instance.Get("Text.Tutorial.PullBackToAim");
         } 
 
-        private void OnTargetChangeFirstMove(bool b)
+        private void OnTargetChangeFirstMove(bool isInTargetZone)
         {
-            if (b)
+            if (isInTargetZone)
             {
                 _lastTargetZoneEnter = Time.time;
             }
         }
 
-        private void OnDragingChangeFirstMove(bool b)
+        private void OnDragingChangeFirstMove(bool isDragging)
         {
-            if (b)
+            if (isDragging)
             {
                 // The hint sits 100 units above where the touch started.
                 tutorialUI.SetTopPositionTo(LocalPlayer.dragHandler.startTouchPoint + Vector2.up*100f);
