@@ -261,7 +261,7 @@ namespace Assets.Scripts
 		private void WinBecauseOpponentIsGone()
 		{
 			endedByNetwork = true;
-			gameManager.GameOver(gameManager.GetEnemyOf(LocalPlayer).Type, (GameResultType)0);
+			gameManager.GameOver(gameManager.GetEnemyOf(LocalPlayer).Type, GameResultType.Winner);
 		}
 
 		private void OnClientEvent(EventData photonEvent)
@@ -271,7 +271,7 @@ namespace Assets.Scripts
 
 			var loser = (PlayerType)(byte)photonEvent[ParameterCode.CustomEventContent];
 			endedByNetwork = true;
-			gameManager.GameOver(loser, (GameResultType)(loser == LocalPlayer.Type ? 1 : 0));
+			gameManager.GameOver(loser, loser == LocalPlayer.Type ? GameResultType.Loser : GameResultType.Winner);
 		}
 
 		/// <summary>
