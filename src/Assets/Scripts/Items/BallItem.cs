@@ -36,7 +36,7 @@ namespace Assets.Scripts.Items
         {
             // Bounce counts map to bars in steps of two above 13, e.g. 21 gives 4; integer
             // division drops halves before rounding.
-            get { return Mathf.RoundToInt(Mathf.Clamp((float)((BounceCount - _minHP) / _hpBarValue), MinBars, MaxBars));
+            get { return Mathf.RoundToInt(Mathf.Clamp((BounceCount - _minHP) / _hpBarValue, MinBars, MaxBars));
             }
         }
 
