@@ -96,8 +96,8 @@ namespace Assets.Scripts.Managers
                 UIWindowArenaChallengePopUp.ShowPopup(data, true);
             }
 
-            var actDateReq = new GetFriendLeaderboardRequest {IncludeFacebookFriends = true, StatisticName = PlayerStatType.Last_Login.ToString(), MaxResultsCount = 100};
-            OnFriendsInitialized += () => PlayFabClientAPI.GetFriendLeaderboard(actDateReq, GetFriendLeaderboardLastLoginCallback, null);
+            var lastLoginReq = new GetFriendLeaderboardRequest {IncludeFacebookFriends = true, StatisticName = PlayerStatType.Last_Login.ToString(), MaxResultsCount = 100};
+            OnFriendsInitialized += () => PlayFabClientAPI.GetFriendLeaderboard(lastLoginReq, GetFriendLeaderboardLastLoginCallback, null);
         }
 
         private void Init()
@@ -152,23 +152,23 @@ namespace Assets.Scripts.Managers
 
         private void GetAppRequests(IGraphResult result)
         {
-            var dictList = result.ResultDictionary["data"] as List<Object>;
+            var requests = result.ResultDictionary["data"] as List<Object>;
             // Set when at least one app request exists; the Goliath invite notice fires once
             // however many requests were found.
-            var goLiath = false;
-            foreach (var o in dictList)
+            var hasRequests = false;
+            foreach (var entry in requests)
             {
-                var dic = o as Dictionary<string, Object>;               
-                var from = dic["from"] as Dictionary<string, Object>;
+                var request = entry as Dictionary<string, Object>;               
+                var from = request["from"] as Dictionary<string, Object>;
                 var fromId = from["id"] as string;
-                var requestId = dic["id"] as string;
+                var requestId = request["id"] as string;
 
-                goLiath = true;
+                hasRequests = true;
                 // Each request is deleted once seen, so it is counted on only one load.
                 DeleteAppRequest(requestId);
             }
 
-            if (goLiath)
+            if (hasRequests)
             {                
                 BattleBreakGoliath.Instance.FBInvite("accepted", -1);
             }
@@ -192,16 +192,16 @@ namespace Assets.Scripts.Managers
                 return;
             }
             
-           var dictList = result.ResultDictionary["data"] as List<Object>;
-            foreach (var o in dictList)
+           var friends = result.ResultDictionary["data"] as List<Object>;
+            foreach (var entry in friends)
             {
-                var dic = o as Dictionary<string, Object>;
-                var friend = _friendInfos.FirstOrDefault(info => info.FacebookId == dic["id"] as string);
+                var friendData = entry as Dictionary<string, Object>;
+                var friend = _friendInfos.FirstOrDefault(info => info.FacebookId == friendData["id"] as string);
                 if (friend != null)
                 {
-                    var dicPicture = dic["picture"] as Dictionary<string, Object>;
-                    var dictionaryPicture = dicPicture["data"] as Dictionary<string, Object>;
-                    friend.PictureUrl = dictionaryPicture["url"] as string;
+                    var picture = friendData["picture"] as Dictionary<string, Object>;
+                    var pictureData = picture["data"] as Dictionary<string, Object>;
+                    friend.PictureUrl = pictureData["url"] as string;
                 }
             }
             CreateFriendItems();
@@ -210,21 +210,21 @@ namespace Assets.Scripts.Managers
         
         public void CreateInvitableFriends(IGraphResult result)
         {
-            var dictList = result.ResultDictionary["data"] as List<Object>;
+            var friends = result.ResultDictionary["data"] as List<Object>;
 
-            foreach (var o in dictList)
+            foreach (var entry in friends)
             {
 
-                var dic = o as Dictionary<string, Object>;
+                var friendData = entry as Dictionary<string, Object>;
                 var friendItem = new FriendItem();
 
                 var friendInfo = new FacebookFriendInfo();                
-                friendInfo.FacebookId = dic["id"] as string;
+                friendInfo.FacebookId = friendData["id"] as string;
                 friendInfo.Installed = false;                
-                friendInfo.Name = dic["name"] as string;
-                var pictureDic = dic["picture"] as Dictionary<string, Object>;
-                var dictionary = pictureDic["data"] as Dictionary<string, Object>;
-                friendInfo.PictureUrl = dictionary["url"] as string;
+                friendInfo.Name = friendData["name"] as string;
+                var picture = friendData["picture"] as Dictionary<string, Object>;
+                var pictureData = picture["data"] as Dictionary<string, Object>;
+                friendInfo.PictureUrl = pictureData["url"] as string;
                 friendItem.Initialize(friendInfo);
                 
                 InvitableFriendItems.Add(friendItem);
@@ -266,8 +266,7 @@ namespace Assets.Scripts.Managers
                 var entry = result.Leaderboard.FirstOrDefault(item => item.PlayFabId == friendItem.PlayFabId);
                 if (entry != null)
                 {
-                    // StatValue is an int here, so the cast does not truncate.
-                    friendItem.Level = (int) entry.StatValue;
+                    friendItem.Level = entry.StatValue;
                 }
             }
 
@@ -288,7 +287,7 @@ namespace Assets.Scripts.Managers
                 var entry = result.Leaderboard.FirstOrDefault(item => item.PlayFabId == friendItem.PlayFabId);
                 if (entry != null)
                 {
-                    friendItem.TotalWinnings = (int)entry.StatValue;                  
+                    friendItem.TotalWinnings = entry.StatValue;                  
                 }
 
                 // TotalWinningsInitialized is set even for installed friends with no winnings
