@@ -76,13 +76,13 @@ namespace Foundation.Databinding
             {
                 // Icons are parented to the spawn parent or the top screen, so they draw above
                 // other UI.
-                GameObject obj = Instantiate(_prefab, topScreen);
-                obj.transform.localScale = _localScale;
-                obj.transform.position = fromPosition;
+                GameObject icon = Instantiate(_prefab, topScreen);
+                icon.transform.localScale = _localScale;
+                icon.transform.position = fromPosition;
                 Vector3 dispersion = new Vector3(UnityEngine.Random.Range(-_positionDispersion.x, _positionDispersion.x), UnityEngine.Random.Range(-_positionDispersion.y, _positionDispersion.y), UnityEngine.Random.Range(-_positionDispersion.z, _positionDispersion.z));
                 // Each icon first spreads to a random offset within the dispersion, then flies to
                 // the bank after _moveToBankDelay.
-                LeanTween.move(obj, fromPosition + dispersion, _entryDuration).setEase(_entryEase).setOnComplete(()=> MoveToBank(obj));
+                LeanTween.move(icon, fromPosition + dispersion, _entryDuration).setEase(_entryEase).setOnComplete(()=> MoveToBank(icon));
                 // Spawns are spread up to 12.5 ms apart; _spawnDelay plays no part here.
                 float waitTime = UnityEngine.Random.Range(0f, 0.0125f);
                 yield return new WaitForSeconds(waitTime);
@@ -90,15 +90,15 @@ namespace Foundation.Databinding
             yield return new WaitForSeconds(0.01f);
         }
 
-        public void MoveToBank(GameObject obj)
+        public void MoveToBank(GameObject icon)
         {
             // With no target set, icons fly to this binder's own transform.
-            LeanTween.move(obj, _toTransform == null ? transform : _toTransform , _moveToBankDuration).setEase(_toBankEase).setOnComplete(() => DestroyOnArrival(obj)).setDelay(_moveToBankDelay);
+            LeanTween.move(icon, _toTransform == null ? transform : _toTransform , _moveToBankDuration).setEase(_toBankEase).setOnComplete(() => DestroyOnArrival(icon)).setDelay(_moveToBankDelay);
         }
 
-        public void DestroyOnArrival(GameObject obj)
+        public void DestroyOnArrival(GameObject icon)
         {
-            Destroy(obj);
+            Destroy(icon);
         }
     }
 }
