@@ -255,7 +255,7 @@ namespace Foundation.Databinding
                 LoadingMask.SetActive(true);
             }
         
-            var x = 0;
+            var count = 0;
 
             // An empty list gets no dividers at all.
             if(objects.Count() != 0)
@@ -264,10 +264,10 @@ namespace Foundation.Databinding
             foreach (var obj in objects)
             {
                 OnAdd(obj);
-                x++;
+                count++;
                 // A DividerInterval of zero adds no divider after divider 0.
-                if (DividerInterval > 0 && x % DividerInterval == 0)
-                    OnAddDivider(x / DividerInterval);
+                if (DividerInterval > 0 && count % DividerInterval == 0)
+                    OnAddDivider(count / DividerInterval);
             }
         
             if (LoadingMask)

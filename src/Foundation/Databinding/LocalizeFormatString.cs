@@ -43,8 +43,7 @@ namespace Foundation.Databinding
             }
 
             var textBinder = GetComponent<TextBinder>();
-            var tmpFormatString = localization.GetFromFile(File, Key);
-            textBinder.FormatString = tmpFormatString;
+            textBinder.FormatString = localization.GetFromFile(File, Key);
             // Re-renders the bound value with the new format.
             textBinder.OnBindingRefresh();
         }

@@ -36,16 +36,16 @@ namespace Foundation.Databinding
                 if (MakeInt)
                 {
                     // Treats the slider value as a 0–1 fraction: 0.456 becomes 46.
-                    var int_value = Mathf.RoundToInt(value * 100);
+                    var percent = Mathf.RoundToInt(value * 100);
 
                     if (string.IsNullOrEmpty(FormatString))
                     {
-                        Label.text = int_value.ToString();
+                        Label.text = percent.ToString();
                     }
                     else
                     {
                         // FormatString receives the number as {0}, for example "{0}%".
-                        Label.text = string.Format(FormatString, int_value);
+                        Label.text = string.Format(FormatString, percent);
                     }
                 }
                 else

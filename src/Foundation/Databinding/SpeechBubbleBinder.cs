@@ -127,9 +127,9 @@ namespace Foundation.Databinding
             // before the background animates to it.
             yield return new WaitForEndOfFrame();
             LeanTween.value(gameObject, _background.sizeDelta, _textContainer.sizeDelta, _bubbleAnimationSpeed)
-                .setOnUpdateVector2((Vector2 val) =>
+                .setOnUpdateVector2((Vector2 size) =>
                 {
-                    _background.sizeDelta = val;
+                    _background.sizeDelta = size;
                 }).setOnComplete(ShowTextOnly);
         }
        
