@@ -87,20 +87,20 @@ namespace Socials {
                     return;
                 }
 
-                var loaded = new List<IUserProfile>();
+                var loadedFriends = new List<IUserProfile>();
                 var data = result.ResultDictionary.ContainsKey("data") ? result.ResultDictionary["data"] as List<object> : null;
                 if (data != null) {
                     foreach (var entry in data) {
                         var friend = entry as Dictionary<string, object>;
                         if (friend == null) continue;
-                        loaded.Add(new FacebookUserProfile {
+                        loadedFriends.Add(new FacebookUserProfile {
                             id = ReadString(friend, "id"),
                             userName = ReadString(friend, "name"),
                             isFriend = true
                         });
                     }
                 }
-                friends = loaded.ToArray();
+                friends = loadedFriends.ToArray();
 
                 if (callback != null) callback(true);
             });

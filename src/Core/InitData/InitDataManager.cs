@@ -112,7 +112,7 @@ namespace Core.InitData
         private void GetTitleDataCallback(GetTitleDataResult result)
         {
              
-            var levelData = result.Data;
+            var titleData = result.Data;
 
             var type = initData.GetType();
             var fields = type.GetFields();
@@ -127,7 +127,7 @@ namespace Core.InitData
                 if (field.IsLiteral) continue;
 
                 string value;
-                if (levelData.TryGetValue(field.Name, out value))
+                if (titleData.TryGetValue(field.Name, out value))
                 {
                     try
                     {
