@@ -26,7 +26,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
     /// One cached one-second wait is reused by DispatchHits on every loop instead of allocating a
     /// new one each tick.
     /// </summary>
-    private WaitForSeconds w = new WaitForSeconds(1);
+    private WaitForSeconds oneSecondWait = new WaitForSeconds(1);
 
     private string Platform
     {
@@ -100,34 +100,34 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         return logsEnabled;
     }
 
-    private void instance_OnCurrentUserInitialize(UserProfile obj)
+    private void instance_OnCurrentUserInitialize(UserProfile userProfile)
     {
-        StartCoroutine(WaitForInitDataDownloaded(obj));
+        StartCoroutine(WaitForInitDataDownloaded(userProfile));
     }
 
-    public IEnumerator WaitForInitDataDownloaded(UserProfile obj)
+    public IEnumerator WaitForInitDataDownloaded(UserProfile userProfile)
     {
         // The Login event and custom dimensions are held back until init data has arrived, so user
         // initialization alone does not send them.
         yield return new WaitWhile(()=>!initDataDownloaded);
         ga.LogEvent(new EventHitBuilder().SetEventCategory("Application")
             .SetEventAction("Login"));
-        ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.userId), obj.PlayFabId);
+        ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.userId), userProfile.PlayFabId);
         ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.playerLevel),
-            obj.Data.Level.ToString());
+            userProfile.Data.Level.ToString());
         ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.platform), Platform);
         ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.resolution), Resolution);
         ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int) AnalyticsCustomDimension.modelInfo), ModelInfo);
         // Keeps the player level dimension current after login instead of fixing it at the login
         // value.
-        obj.Data.OnBindingUpdate += Data_OnBindingUpdate;
+        userProfile.Data.OnBindingUpdate += Data_OnBindingUpdate;
     }
 
-    private void Data_OnBindingUpdate(Foundation.Databinding.ObservableMessage obj)
+    private void Data_OnBindingUpdate(Foundation.Databinding.ObservableMessage message)
     {
-        if (obj.Name == "Level")
+        if (message.Name == "Level")
         {
-            ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int)AnalyticsCustomDimension.playerLevel), obj.Value.ToString());
+            ga.SetOnTracker(new Field(Fields.CUSTOM_DIMENSION.ToString() + (int)AnalyticsCustomDimension.playerLevel), message.Value.ToString());
         }
     }
 
@@ -225,7 +225,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         {
             // Queued hits are flushed about once a second for the lifetime of the component.
             ga.DispatchHits();
-            yield return w;
+            yield return oneSecondWait;
         }
     }
 
@@ -319,10 +319,10 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Item, item.ItemId));
     }
 
-    public static void LogItemBought(string itemId, int coinPrice, string curency)
+    public static void LogItemBought(string itemId, int coinPrice, string currency)
     {
         UserProfile profile = UserProfileManager.instance.CurrentUser;
-        ga.LogEvent("Transaction_VC", curency, itemId, coinPrice);
+        ga.LogEvent("Transaction_VC", currency, itemId, coinPrice);
 
         LogPlayfabEvent("Transaction_VC",
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Item, itemId),
@@ -330,15 +330,15 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Level, profile.Data.Level));
     }
 
-    public static void LogGamePlay(string name, string label = "NONE", long val = 0)
+    public static void LogGamePlay(string name, string label = "NONE", long value = 0)
     {
-        Log("GamePlay: " + string.Format("{0}:{1}:{2}", name, label, val));
-        ga.LogEvent("GamePlay", name, label, val);
+        Log("GamePlay: " + string.Format("{0}:{1}:{2}", name, label, value));
+        ga.LogEvent("GamePlay", name, label, value);
 
         // The action name is appended to the event name, giving events such as "GamePlayStart".
         LogPlayfabEvent("GamePlay" + name,
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Label, label),
-            new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Value, val));
+            new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Value, value));
     }
 
     public static void EndSession()
@@ -346,20 +346,20 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         ga.StopSession();
     }
 
-    public static void LogAd(string name, string label = "NONE", long val = 0)
+    public static void LogAd(string name, string label = "NONE", long value = 0)
     {
-        ga.LogEvent("Ad", name, label, val);
+        ga.LogEvent("Ad", name, label, value);
 
         LogPlayfabEvent("Ad" + name,
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Label, label),
-            new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Value, val));
+            new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Value, value));
     }
 
-    public static void LogError(string messsage, string stack)
+    public static void LogError(string message, string stack)
     {
-        ga.LogException(messsage, false);
+        ga.LogException(message, false);
 
-        LogPlayfabEvent("Error", new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Message, messsage),
+        LogPlayfabEvent("Error", new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.Message, message),
             new KeyValuePair<PlayFabEventField, object>(PlayFabEventField.StackTrace,
                 stack != null && stack.Length > 400 ? stack.Substring(0, 400) : stack));
     }
