@@ -434,15 +434,15 @@ public class Arena : ObservableObject
         {
             // An entry without ':' or with a non-numeric part throws here, so malformed data
             // aborts the whole arena construction.
-            var wh = item.Split(':');
-            var bo = wh[0].Split('|');
+            var typesAndPercent = item.Split(':');
+            var typeIds = typesAndPercent[0].Split('|');
 
-            var rwe = new RandomizerWeightExtended();
+            var randomizerWeight = new RandomizerWeightExtended();
             // Percent is converted to a fraction: 25 becomes 0.25.
-            rwe.Weight = double.Parse(wh[1]) * 0.01;
-            rwe.BoardElements = bo.Select(d => int.Parse(d)).Cast<ObjectType>().ToArray();
+            randomizerWeight.Weight = double.Parse(typesAndPercent[1]) * 0.01;
+            randomizerWeight.BoardElements = typeIds.Select(d => int.Parse(d)).Cast<ObjectType>().ToArray();
 
-            RandomizerWeights.Add(rwe);
+            RandomizerWeights.Add(randomizerWeight);
         }
 
         // The hash covers the raw weights string, InitialBlockHP and both double-HP chances;
