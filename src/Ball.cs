@@ -116,7 +116,7 @@ public class Ball : MonoBehaviour {
         StartCoroutine(GoToTarget());
     }
 
-    private void OnCurrentTargetDestroyed(RowObject ob) {
+    private void OnCurrentTargetDestroyed(RowObject destroyedTarget) {
         // Unity's overloaded == treats a destroyed ball as null, so a late callback does nothing.
         if (this == null) {
             return;

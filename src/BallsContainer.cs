@@ -53,9 +53,9 @@ public class BallsContainer : MonoBehaviour
 
     public void Reset()
     {
-        var f = balls.ToList();
+        var ballsToDestroy = balls.ToList();
 
-        foreach (var ball in f)
+        foreach (var ball in ballsToDestroy)
         {
             Destroy(ball.gameObject);
         }
