@@ -11,7 +11,7 @@ public class AvailableBallsText : MonoBehaviour {
     [SerializeField] private AnimationCurve _plusXFadeAnimationCurve;
     [SerializeField] private float _plusXTime;
 
-    private TextMesh text;
+    private TextMesh countText;
     private Vector2 originalScale;
     private bool isHidden;
     private Vector2 hiddenScale = Vector2.zero;
@@ -23,7 +23,7 @@ public class AvailableBallsText : MonoBehaviour {
     
     void Awake () {
         _player = GetComponentInParent<PlayerController>();
-        text = GetComponent<TextMesh>();
+        countText = GetComponent<TextMesh>();
         originalScale = transform.localScale;
     }
 
@@ -36,7 +36,7 @@ public class AvailableBallsText : MonoBehaviour {
     }
 
     private void OnGameStarted(PlayerController localPlayer) {
-        text.color = ArenaSkinManager.instance.currentSkin.textColor;
+        countText.color = ArenaSkinManager.instance.currentSkin.textColor;
 
         // _lastCount is used as the baseline for the next "+N" popup.
         UpdateCount(_player.shootHandler.ammos);
@@ -100,7 +100,7 @@ public class AvailableBallsText : MonoBehaviour {
     }
 
     private void UpdateCount(int count) {
-        text.text = count.ToString();
+        countText.text = count.ToString();
     }
 
     public void Reset() {
