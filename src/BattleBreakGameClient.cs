@@ -92,12 +92,12 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
         // Skip matchmaking master joins 
         if (CurrentRoom.IsMatchmakingRoom) return;
         
-        PlayerController player_game = player.IsMasterClient ? 
+        PlayerController playerController = player.IsMasterClient ? 
             ZenleRix.Singleton<GameManager>.instance.BottomPlayer :
             ZenleRix.Singleton<GameManager>.instance.TopPlayer;
         
         PlayerProps props = PlayerProps.FromHashtable(player.CustomProperties);
-        player_game.PlayerProps = props;
+        playerController.PlayerProps = props;
         
 
         // Only the remote player raises OnOpponentJoinGame; the local join still assigns its
@@ -110,15 +110,14 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
     /// <summary>
     /// Needs a real game room with both players; a full matchmaking room never counts.
     /// </summary>
-    public bool GameCanStart => CurrentRoom != null && PlayersCount == 2 && !CurrentRoom.IsMatchmakingRoom;
+    public bool GameCanStart => CurrentRoom != null && PlayersCount == MaxPlayers && !CurrentRoom.IsMatchmakingRoom;
 
     public Player Opponent
     {
         get
         {
             // With two players in the room, the next player after the local one is the opponent.
-            var get = LocalPlayer.GetNext();
-            return get;
+            return LocalPlayer.GetNext();
         }
     }
 
@@ -136,12 +135,12 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
         switch (operationResponse.OperationCode)
         {
             case OperationCode.WebRpc:
-                if (operationResponse.ReturnCode == 0)
+                if (operationResponse.ReturnCode == ErrorCode.Ok)
                     OnWebRpcResponse(new WebRpcResponse(operationResponse));
                 break;
             case OperationCode.JoinGame:
             case OperationCode.CreateGame:
-                if (operationResponse.ReturnCode != 0)
+                if (operationResponse.ReturnCode != ErrorCode.Ok)
                 {
                     // Placeholders are ordered 2, 0, 1, so the room is printed first in the
                     // message.
@@ -164,7 +163,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                         if(!CurrentRoom.IsMatchmakingRoom) cachedRoomName = CurrentRoom.Name;
                         Debug.Log("connected to room "+ CurrentRoom.Name );
                         
-                        if(operationResponse.ReturnCode==0)
+                        if(operationResponse.ReturnCode==ErrorCode.Ok)
                             LoadBoardFromProperties();
                         
                         OnReconnect?.Invoke();
@@ -183,7 +182,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                 break;
             case OperationCode.Authenticate:
                 
-                if (operationResponse.ReturnCode == 0 && Server == ServerConnection.MasterServer)
+                if (operationResponse.ReturnCode == ErrorCode.Ok && Server == ServerConnection.MasterServer)
                 {
                     
                     // With no cached room, the matchmaking room name groups players by tier, mode,
@@ -247,7 +246,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
             case EventCode.Join://runs when a player joins
                 // A game room closes and hides itself once both players are in, so no third player
                 // can join.
-                if (CurrentRoom.Players.Count == 2 && CurrentRoom.IsOpen && !CurrentRoom.IsMatchmakingRoom)
+                if (CurrentRoom.Players.Count == MaxPlayers && CurrentRoom.IsOpen && !CurrentRoom.IsMatchmakingRoom)
                 {
                     CurrentRoom.IsOpen = false;
                     CurrentRoom.IsVisible = false;
@@ -283,25 +282,25 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
             case GameEvents.Shoot:
                 // Key 245 is Photon's custom data parameter; every custom event reads its payload
                 // from it.
-                var strength = (float)((Dictionary<byte, object>)photonEvent.Parameters)[245];
-                NetworkGame.instance.remotePlayer.shootHandler.MakeNetworkShoot(strength);
+                var angle = (float)photonEvent.Parameters[ParameterCode.CustomEventContent];
+                NetworkGame.instance.remotePlayer.shootHandler.MakeNetworkShoot(angle);
                 break;
             case GameEvents.Move:
                 
-                var move = (NetworkMove) ((Dictionary<byte, object>)photonEvent.Parameters)[245];
+                var move = (NetworkMove) photonEvent.Parameters[ParameterCode.CustomEventContent];
                 NetworkGame.instance.remotePlayer.dragHandler.ApplyNetworkInput(move);
                 break;
             case GameEvents.MovePlayer:
-                var t = NetworkGame.instance.remotePlayer.pointer.gameObject.transform;
-                  Vector3 position = (Vector3) ((Dictionary<byte, object>)photonEvent.Parameters)[245];
-                Debug.Log("[Network] Player position error: "+ Vector3.Distance(position, t.position));
-                t.position = position;
+                var pointer = NetworkGame.instance.remotePlayer.pointer.gameObject.transform;
+                  Vector3 position = (Vector3) photonEvent.Parameters[ParameterCode.CustomEventContent];
+                Debug.Log("[Network] Player position error: "+ Vector3.Distance(position, pointer.position));
+                pointer.position = position;
                 break;
             case GameEvents.GameState:
                 
                 // Incoming state is only compared with the local game to detect divergence; it is
                 // never applied.
-                var gameState = (Game) ((Dictionary<byte, object>)photonEvent.Parameters)[245];
+                var gameState = (Game) photonEvent.Parameters[ParameterCode.CustomEventContent];
                 var currGameState = GameManager.instance.GameLogic.Game;
                 
                 if (!gameState.Equals(currGameState))
@@ -311,12 +310,12 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                 
                 break;
             case GameEvents.Message:
-                var msg = (string) ((Dictionary<byte, object>)photonEvent.Parameters)[245];
+                var msg = (string) photonEvent.Parameters[ParameterCode.CustomEventContent];
                 NetworkGame.instance.remotePlayer.ReceiveMessage(msg);
                 break;
             case GameEvents.MatchFound:
 
-                    Hashtable eventProps = (Hashtable)((Dictionary<byte, object>)photonEvent.Parameters)[245];
+                    Hashtable eventProps = (Hashtable)photonEvent.Parameters[ParameterCode.CustomEventContent];
                   
                     // The MatchFound payload holds the new room name under the event code as key;
                     // leaving the matchmaking room makes the next Authenticate on the master use
@@ -480,7 +479,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
         get
         {
             string[] roomPropsInLobby = {PropTier, PropMode};
-            var gameOptions = new RoomOptions()
+            return new RoomOptions()
             {
                 MaxPlayers = 0,
                 CustomRoomProperties = new Hashtable
@@ -493,8 +492,6 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                 EmptyRoomTtl = 20000,
                 CheckUserOnJoin = true
             };
-
-            return gameOptions;
         }
     }    
     
@@ -508,7 +505,7 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
             
             string[] roomPropsInLobby = {PropTier, PropMode};
             
-            var gameOptions = new RoomOptions()
+            return new RoomOptions()
             {
                 MaxPlayers = MaxPlayers,
                 CustomRoomProperties = new Hashtable
@@ -521,22 +518,18 @@ using Player = ExitGames.Client.Photon.LoadBalancing.Player;
                 EmptyRoomTtl = 60000,
                 CheckUserOnJoin = true
             };
-            
-            return gameOptions;
         }
     }
 
     public void CreateRoom()
     {
-        var options = GameRoomOptions;
-        
-        OpCreateRoom(null, options, TypedLobby.Default);
+        OpCreateRoom(null, GameRoomOptions, TypedLobby.Default);
     }
     
     
-    public void SendShoot(float a)
+    public void SendShoot(float angle)
     {
-        OpRaiseEvent(GameEvents.Shoot, a,true,RaiseEventOptions.Default);
+        OpRaiseEvent(GameEvents.Shoot, angle,true,RaiseEventOptions.Default);
     }
 
     public void SendMove(NetworkMove move)
