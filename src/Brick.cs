@@ -194,7 +194,7 @@ public class Brick : RowObject, IDestroyable, IBumber
         if(GameManager.instance.mode.HasFlag(GameModes.BrickLifeCap))
         {
             if (Life > logic.CurrentPlayer.shootHandler.ammos)
-                Life = (int)logic.CurrentPlayer.shootHandler.ammos;
+                Life = logic.CurrentPlayer.shootHandler.ammos;
         }
         else
         {

@@ -22,6 +22,6 @@ public class Coin : RowObject, IDestroyable
 
     private void InstantiatePlusOneText()
     {
-        var plusObj = GameObject.Instantiate(EffectPool.instance.CoinPlus1, this.transform.position, Quaternion.identity);
+        GameObject.Instantiate(EffectPool.instance.CoinPlus1, this.transform.position, Quaternion.identity);
     }
 }
