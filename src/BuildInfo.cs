@@ -51,8 +51,8 @@ public class BuildInfo : Singleton<BuildInfo>
             // are not reflected in FullVersion.
             if (fullVersionCached == null)
             {
-                string reversionStringPrefix = stage.ToString();
-                fullVersionCached = FullRevision + " " + reversionStringPrefix;
+                string stageName = stage.ToString();
+                fullVersionCached = FullRevision + " " + stageName;
             }
 
             return fullVersionCached;

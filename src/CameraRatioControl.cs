@@ -25,12 +25,12 @@ public class CameraRatioControl : MonoBehaviour
 
     void ResizeCamera(Camera camera)
     {
-        float targetRatio = (float)Screen.width / (float)Screen.height;
+        float screenRatio = (float)Screen.width / Screen.height;
         // Full screen unless a letterbox or pillarbox below applies.
         camera.rect = new Rect(0, 0, 1, 1);
         // Letterbox: for example, a 9:19.5 screen gives about 0.46/0.5625, or 0.82. So the view is
         // 82 percent tall and centred at y 0.09.
-        float portraitRatio = targetRatio / minRatio;
+        float portraitRatio = screenRatio / minRatio;
         if (portraitRatio < 1)
         {
             Rect newRect = camera.rect;
@@ -44,7 +44,7 @@ public class CameraRatioControl : MonoBehaviour
         }
         // Pillarbox: a 16:9 screen against 0.75 gives 2.37. So the width is 0.42 and it is centred
         // at x 0.29.
-        portraitRatio = targetRatio / maxRatio;
+        portraitRatio = screenRatio / maxRatio;
         if (portraitRatio > 1)
         {
             float ratio = 1 / portraitRatio;
