@@ -27,18 +27,18 @@ public class CustomToggle : MonoBehaviour
 	/// </summary>
 	public void SetInstant(bool isOn)
 	{
-		((Transform)_knob).position = (isOn ? ((Transform)_onPositionRect).position : ((Transform)_offPositionRect).position);
-		((Graphic)_background).color = (isOn ? _onColor : _offColor);
+		_knob.position = (isOn ? _onPositionRect.position : _offPositionRect.position);
+		_background.color = (isOn ? _onColor : _offColor);
 	}
 
 	public void SetAnimated(bool isOn)
 	{
-		LeanTween.move(((Component)_knob).gameObject, (!isOn) ? ((Transform)_offPositionRect).position : ((Transform)_onPositionRect).position, 0.4f).setEaseInOutCubic();
+		LeanTween.move(_knob.gameObject, (!isOn) ? _offPositionRect.position : _onPositionRect.position, 0.4f).setEaseInOutCubic();
 		// The colour tween starts from the opposite state's colour rather than the current one, so
 		// each call begins from a fixed colour.
 		LeanTween.value(base.gameObject, isOn ? _offColor : _onColor, isOn ? _onColor : _offColor, 0.4f).setOnUpdate((Color color) =>
 		{
-			((Graphic)_background).color = color;
+			_background.color = color;
 		});
 	}
 }

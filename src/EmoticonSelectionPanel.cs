@@ -20,7 +20,7 @@ public class EmoticonSelectionPanel : MonoBehaviour
 	private IEnumerator ShowCoroutine()
 	{
 		yield return new WaitForEndOfFrame();
-		((Component)this).GetComponent<CanvasGroup>().alpha = 1f;
+		GetComponent<CanvasGroup>().alpha = 1f;
 		// The panel slides from one full height below its anchor (y = -height) up to 0.
 		LeanTween.value(Rect.sizeDelta.y, 0f, 0.4f).setEaseInCubic().setOnUpdate(SetAnchoredPosition);
 	}

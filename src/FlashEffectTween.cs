@@ -30,9 +30,9 @@ public class FlashEffectTween : MonoBehaviour
 		{
 			// Only the alpha changes, and the Image's RGB is kept.
 			_imageAlpha = value;
-			Color color = ((Graphic)_image).color;
+			Color color = _image.color;
 			color.a = value;
-			((Graphic)_image).color = color;
+			_image.color = color;
 		}
 	}
 
@@ -47,9 +47,9 @@ public class FlashEffectTween : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		LeanTween.value(base.gameObject, delegate(float color)
+		LeanTween.value(base.gameObject, delegate(float alpha)
 		{
-			ImageAlpha = color;
+			ImageAlpha = alpha;
 		}, 0f, 1f, _timeFirst).setEase(_easingFirst).setOnComplete((System.Action)delegate
 		{
 			SecondPart();
@@ -58,9 +58,9 @@ public class FlashEffectTween : MonoBehaviour
 
 	private void SecondPart()
 	{
-		LeanTween.value(base.gameObject, delegate(float color)
+		LeanTween.value(base.gameObject, delegate(float alpha)
 		{
-			ImageAlpha = color;
+			ImageAlpha = alpha;
 		}, 1f, 0f, _timeSecond).setEase(_easingSecond);
 	}
 
