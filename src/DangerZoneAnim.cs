@@ -26,14 +26,14 @@ public class DangerZoneAnim : MonoBehaviour
         }
     }
 
-    private void PlayerIsAlerted(PlayerController playerController, bool b)
+    private void PlayerIsAlerted(PlayerController playerController, bool isAlerted)
     {
         // The check guards against a handler bound to the other player's alert.
         if(playerController.Type != PlayerType)
             return;
 
         Animator animator = GetComponent<Animator>(); 
-        animator.SetBool("Danger", b);
+        animator.SetBool("Danger", isAlerted);
     }
 
 

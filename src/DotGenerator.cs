@@ -26,12 +26,12 @@ public class DotGenerator : MonoBehaviour
 	{
 		for (int i = 0; i < _dotCount; i++)
 		{
-			GameObject gameObject = Object.Instantiate(_dotPrefab, base.transform);
-			_dots.Add(gameObject);
+			GameObject dot = Object.Instantiate(_dotPrefab, base.transform);
+			_dots.Add(dot);
 			// Dots are stacked along local y, spaced by the gap's x component until UpdateView
 			// first runs.
-			gameObject.transform.localPosition = new Vector2(0f, _startPosition + (float)i * _gapSize.x);
-			gameObject.transform.localScale = new Vector2(_dotSize.x, _dotSize.y);
+			dot.transform.localPosition = new Vector2(0f, _startPosition + i * _gapSize.x);
+			dot.transform.localScale = new Vector2(_dotSize.x, _dotSize.y);
 		}
 	}
 
@@ -49,9 +49,9 @@ public class DotGenerator : MonoBehaviour
 		{
 			// value 0 gives gap x and size x, and 1 gives gap y and size y. For example, start 0,
 			// gap (10,20) and value 0.5 put dot 2 at y 30.
-			_dots[i].transform.localPosition = new Vector2(0f, _startPosition + (float)i * Mathf.Lerp(_gapSize.x, _gapSize.y, value));
-			float num = Mathf.Lerp(_dotSize.x, _dotSize.y, value);
-			_dots[i].transform.localScale = new Vector3(num, num, num);
+			_dots[i].transform.localPosition = new Vector2(0f, _startPosition + i * Mathf.Lerp(_gapSize.x, _gapSize.y, value));
+			float size = Mathf.Lerp(_dotSize.x, _dotSize.y, value);
+			_dots[i].transform.localScale = new Vector3(size, size, size);
 		}
 	}
 
