@@ -61,8 +61,7 @@ public class DragHandler : MonoBehaviour {
     /// </summary>
     public static Quaternion AngleToRotation(float angle) {
         angle = Mathf.Clamp(angle, -rotationLimit, rotationLimit);
-        Quaternion rot = Quaternion.Euler(0, 0, angle);
-        return rot;
+        return Quaternion.Euler(0, 0, angle);
     }
 
     /// <summary>
@@ -179,7 +178,7 @@ public class DragHandler : MonoBehaviour {
         LoadTextFileMoves();
     }
 
-    private void OnGameEnded(PlayerController obj, GameResultType gameResultType)
+    private void OnGameEnded(PlayerController playerController, GameResultType gameResultType)
     {
         if (currentDragRutine != null)
             StopCoroutine(currentDragRutine);
@@ -208,9 +207,9 @@ public class DragHandler : MonoBehaviour {
     void LoadBinaryFileMoves()
     {
         var txt = Resources.Load<TextAsset>("moves");
-        List<PackOfMoves> FakeMovesTmp = CustomTypes.ObjectFromByteArray(txt.bytes) as List<PackOfMoves>;
+        List<PackOfMoves> loadedPacks = CustomTypes.ObjectFromByteArray(txt.bytes) as List<PackOfMoves>;
         FakeMoves =
-            FakeMovesTmp
+            loadedPacks
                 .Where(s => s != null && s.moves.Count > 10)
                 .Select(s => new SimplerPackOfMoves()
                 {
@@ -225,8 +224,8 @@ public class DragHandler : MonoBehaviour {
     /// </summary>
     private List<NetworkMove> GetBestNetworkMoveListFor(float angle)
     {
-        var closes = FakeMoves.ClosestTo(s => s.lastAngle, angle);
-        return closes.moves;
+        var closest = FakeMoves.ClosestTo(s => s.lastAngle, angle);
+        return closest.moves;
     }
 
     void OnTurnChanged(PlayerType type) {
@@ -402,9 +401,9 @@ public class DragHandler : MonoBehaviour {
         IsRandomDragActive = true;
         List<NetworkMove> path = GetBestNetworkMoveListFor(angle);
         yield return new WaitForSeconds(UnityEngine.Random.Range(.8f, 2.5f));
-        bool val = true;
-        IsInTargetZone = val;
-        IsDragging = val;
+        bool pressed = true;
+        IsInTargetZone = pressed;
+        IsDragging = pressed;
         int index = 0;
         while (index < path.Count)
         {
@@ -446,10 +445,10 @@ public class DragHandler : MonoBehaviour {
         if (GameStateManager.Current.Type == GameStateType.PlayingGameplay) {
             player.shootHandler.MakeLocalShoot(angle);
         }
-        IsRandomDragActive = val = false;
-        val = false;
-        IsInTargetZone = val;
-        IsDragging = val;
+        IsRandomDragActive = pressed = false;
+        pressed = false;
+        IsInTargetZone = pressed;
+        IsDragging = pressed;
     }
 
     /// <summary>
@@ -463,26 +462,26 @@ public class DragHandler : MonoBehaviour {
         {
             float lastDistance = distance;
             float lastAngle = Angle;
-            bool val = false;
-            IsInTargetZone = val;
-            IsDragging = val;
+            bool pressed = false;
+            IsInTargetZone = pressed;
+            IsDragging = pressed;
             var end = Time.time + UnityEngine.Random.Range(0.5f, 3);
             while (Time.time < end)
             {
                 yield return null;
             }
-            val = true;
-            IsInTargetZone = val;
-            IsDragging = val;
+            pressed = true;
+            IsInTargetZone = pressed;
+            IsDragging = pressed;
             int steps = 20;
             distance = 0;
-            Angle = UnityEngine.Random.Range(-83f, 83f);
-            var diStep = lastDistance / steps;
-            var AnStep = (lastAngle - Angle) / steps;
+            Angle = UnityEngine.Random.Range(-rotationLimit, rotationLimit);
+            var distanceStep = lastDistance / steps;
+            var angleStep = (lastAngle - Angle) / steps;
             for (int i = 0; i < steps; i++)
             {
-                Angle = Angle + AnStep;
-                distance = distance + diStep;
+                Angle = Angle + angleStep;
+                distance = distance + distanceStep;
                 yield return null;
             }
         }
