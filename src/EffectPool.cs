@@ -42,11 +42,11 @@ public class EffectPool : Singleton<EffectPool>
 		Object.Instantiate(hitParticleBall);
 		// These throwaway overlap and cast queries at the origin warm up Physics2D, and their hit
 		// counts are discarded.
-		Collider2D[] results = new Collider2D[50];
-		RaycastHit2D[] results2 = new RaycastHit2D[100];
+		Collider2D[] overlapResults = new Collider2D[50];
+		RaycastHit2D[] castResults = new RaycastHit2D[100];
 		// The query mask skips only the Ball and GameOverBound layers.
-		LayerMask contactFilter = ~LayerMask.GetMask("Ball", "GameOverBound");
-		int num = Physics2D.OverlapCircleNonAlloc(Vector2.zero, 10f, results, contactFilter);
-		int num2 = Physics2D.CircleCastNonAlloc(Vector2.zero, 10f, Vector2.one, results2, 50f, contactFilter);
+		LayerMask queryMask = ~LayerMask.GetMask("Ball", "GameOverBound");
+		int overlapCount = Physics2D.OverlapCircleNonAlloc(Vector2.zero, 10f, overlapResults, queryMask);
+		int castCount = Physics2D.CircleCastNonAlloc(Vector2.zero, 10f, Vector2.one, castResults, 50f, queryMask);
 	}
 }
