@@ -281,14 +281,14 @@ public class FriendItem : Foundation.Databinding.ObservableObject, IComparable
             title: string.Format(LocalizationService.Instance.Get("Text.FBInviteTitle"), Application.productName));
     }
 
-    private void FBInviteCallback(Facebook.Unity.IAppRequestResult r)
+    private void FBInviteCallback(Facebook.Unity.IAppRequestResult result)
     {
         // An error is only logged; a cancelled dialog leaves Invited unchanged and logs nothing.
-        if (!string.IsNullOrEmpty(r.Error))
+        if (!string.IsNullOrEmpty(result.Error))
         {
-            Debug.LogError(r.Error);
+            Debug.LogError(result.Error);
         }
-        else if (!r.Cancelled)
+        else if (!result.Cancelled)
         {
             Invited = true;
 

@@ -76,37 +76,37 @@ public class FriendRecycledList : MonoBehaviour
 
     private int GetElementsCount()
     {
-        int num = _invitableFriendsData.Count;
+        int invitableCount = _invitableFriendsData.Count;
         // Divider rows come first, then one every _dividerInterval invitable rows, so there are
         // count / interval + 1 of them. With interval 25 and 60 invites there are 3; with 50
         // invites there are also 3, and the last has no rows after it. The count is never below 1.
-        return _installedFriendsData.Count + num + num / _dividerInterval + 1;
+        return _installedFriendsData.Count + invitableCount + invitableCount / _dividerInterval + 1;
     }
 
     /// <summary>
-    /// Binary search for the lowest index whose bottom (type false) or top (type true) is greater
+    /// Binary search for the lowest index whose bottom (byTop false) or top (byTop true) is greater
     /// than value, capped at the last index. It relies on tops and bottoms growing with the index.
     /// </summary>
-    private int GetIndexOfElement(float value, bool type)
+    private int GetIndexOfElement(float value, bool byTop)
     {
         int elementsCount = GetElementsCount();
-        int num = 0;
-        int num2 = elementsCount - 1;
-        while (num < num2)
+        int low = 0;
+        int high = elementsCount - 1;
+        while (low < high)
         {
-            int num3 = (num + num2) / 2;
-            Vector2 itemTopBottom = GetItemTopBottomAtIndex(num3, out var _);
-            float num4 = type ? itemTopBottom.x : itemTopBottom.y;
-            if (value < num4)
+            int middle = (low + high) / 2;
+            Vector2 itemTopBottom = GetItemTopBottomAtIndex(middle, out var _);
+            float edge = byTop ? itemTopBottom.x : itemTopBottom.y;
+            if (value < edge)
             {
-                num2 = num3;
+                high = middle;
             }
             else
             {
-                num = num3 + 1;
+                low = middle + 1;
             }
         }
-        return num;
+        return low;
     }
 
     /// <summary>
@@ -116,23 +116,23 @@ public class FriendRecycledList : MonoBehaviour
     /// </summary>
     private Vector2 GetItemTopBottomAtIndex(int index, out ItemType itemType)
     {
-        int num = Mathf.Min(index, _installedFriendsData.Count);
-        float num2 = (float)num * _installedFriendRect.sizeDelta.y + (float)(num * _spacing) + (float)_padding.top;
+        int installedAbove = Mathf.Min(index, _installedFriendsData.Count);
+        float installedTop = installedAbove * _installedFriendRect.sizeDelta.y + installedAbove * _spacing + _padding.top;
         if (index < _installedFriendsData.Count)
         {
             itemType = ItemType.InstalledFriend;
-            return new Vector2(num2, num2 + _installedFriendRect.sizeDelta.y);
+            return new Vector2(installedTop, installedTop + _installedFriendRect.sizeDelta.y);
         }
         index -= _installedFriendsData.Count;
         // Group and slot within the invitable section. Slot 0 is that group's divider. With
         // interval 25 and index 27, the group is 1 and the slot is 1, so the row sits below 27
         // spacings, 25 invite rows and 2 dividers.
-        int num3 = index / (_dividerInterval + 1);
-        int num4 = index % (_dividerInterval + 1);
-        float num5 = (float)index * (float)_spacing + (float)(num3 * _dividerInterval) * _invitableFriendRect.sizeDelta.y + (float)((num4 == 0) ? num3 : (1 + num3)) * _dividerRect.sizeDelta.y + ((num4 == 0) ? 0f : (((float)num4 - 1f) * _invitableFriendRect.sizeDelta.y));
-        float num6 = ((num4 == 0) ? _dividerRect.sizeDelta.y : _invitableFriendRect.sizeDelta.y);
-        itemType = ((num4 == 0) ? ItemType.Divider : ItemType.InvitableFriend);
-        return new Vector2(num2 + num5, num2 + num5 + num6);
+        int group = index / (_dividerInterval + 1);
+        int slot = index % (_dividerInterval + 1);
+        float sectionOffset = (float)index * _spacing + group * _dividerInterval * _invitableFriendRect.sizeDelta.y + ((slot == 0) ? group : (1 + group)) * _dividerRect.sizeDelta.y + ((slot == 0) ? 0f : ((slot - 1f) * _invitableFriendRect.sizeDelta.y));
+        float height = ((slot == 0) ? _dividerRect.sizeDelta.y : _invitableFriendRect.sizeDelta.y);
+        itemType = ((slot == 0) ? ItemType.Divider : ItemType.InvitableFriend);
+        return new Vector2(installedTop + sectionOffset, installedTop + sectionOffset + height);
     }
 
     public void Init()
@@ -228,7 +228,7 @@ public class FriendRecycledList : MonoBehaviour
         _installedFriendsData = data;
         int count = _installedFriendsData.Count;
         // With 3 rows of height 100, spacing 10 and top padding 20, the height is 350.
-        _installedFriendsHeight = (float)count * _installedFriendRect.sizeDelta.y + (float)(count * _spacing) + (float)_padding.top;
+        _installedFriendsHeight = count * _installedFriendRect.sizeDelta.y + count * _spacing + _padding.top;
         _rect.sizeDelta = new Vector2(_rect.sizeDelta.x, _installedFriendsHeight);
     }
 
@@ -245,8 +245,8 @@ public class FriendRecycledList : MonoBehaviour
         // This adds to the current height, so it is only right straight after
         // UpdateInstalledFriends. With interval 25 and 60 rows: 60 rows, 3 dividers and 63
         // spacings, plus the bottom padding.
-        float num = _rect.sizeDelta.y + (float)count * _invitableFriendRect.sizeDelta.y + (float)(count / _dividerInterval + 1) * _dividerRect.sizeDelta.y + (float)(count + count / _dividerInterval + 1) * _spacing + (float)_padding.bottom;
-        _rect.sizeDelta = new Vector2(_rect.sizeDelta.x, num);
+        float height = _rect.sizeDelta.y + count * _invitableFriendRect.sizeDelta.y + (count / _dividerInterval + 1) * _dividerRect.sizeDelta.y + (float)(count + count / _dividerInterval + 1) * _spacing + _padding.bottom;
+        _rect.sizeDelta = new Vector2(_rect.sizeDelta.x, height);
     }
 
     /// <summary>
@@ -258,25 +258,25 @@ public class FriendRecycledList : MonoBehaviour
         _installedFriendsData.BubbleSort();
         foreach (KeyValuePair<int, GameObject> child in _children)
         {
-            BindingContext component = child.Value.GetComponent<BindingContext>();
-            if (!(component == null))
+            BindingContext context = child.Value.GetComponent<BindingContext>();
+            if (!(context == null))
             {
-                component.DataInstance = GetDataInstance(child.Key);
+                context.DataInstance = GetDataInstance(child.Key);
             }
         }
     }
 
     private void OnPositionChanged(Vector2 anchoredPosition)
     {
-        float num = anchoredPosition.y + _viewRect.rect.height;
-        int indexOfElement = GetIndexOfElement(anchoredPosition.y, type: false);
+        float viewBottom = anchoredPosition.y + _viewRect.rect.height;
+        int firstIndex = GetIndexOfElement(anchoredPosition.y, byTop: false);
         // From the first row still showing below the top edge to the first row starting below the
         // bottom edge, both included.
-        int indexOfElement2 = GetIndexOfElement(num, type: true);
+        int lastIndex = GetIndexOfElement(viewBottom, byTop: true);
         Queue<int> queue = new Queue<int>();
         foreach (KeyValuePair<int, GameObject> child in _children)
         {
-            if (child.Key < indexOfElement || child.Key > indexOfElement2)
+            if (child.Key < firstIndex || child.Key > lastIndex)
             {
                 GetItemTopBottomAtIndex(child.Key, out var itemType);
                 RecyclePrefab(child.Value, itemType);
@@ -288,19 +288,19 @@ public class FriendRecycledList : MonoBehaviour
             _children.Remove(queue.Peek());
             queue.Dequeue();
         }
-        for (int i = indexOfElement; i <= indexOfElement2; i++)
+        for (int i = firstIndex; i <= lastIndex; i++)
         {
             if (!_children.ContainsKey(i))
             {
-                Vector2 vector = GetItemTopBottomAtIndex(i, out var itemType);
+                Vector2 topBottom = GetItemTopBottomAtIndex(i, out var itemType);
                 // The top is negated because rows go down the content in list order.
-                GameObject prefab = GetPrefab(itemType, new Vector2(0f, 0f - vector.x));
-                BindingContext component = prefab.GetComponent<BindingContext>();
-                if (component != null)
+                GameObject row = GetPrefab(itemType, new Vector2(0f, 0f - topBottom.x));
+                BindingContext context = row.GetComponent<BindingContext>();
+                if (context != null)
                 {
-                    component.DataInstance = GetDataInstance(i);
+                    context.DataInstance = GetDataInstance(i);
                 }
-                _children.Add(i, prefab);
+                _children.Add(i, row);
             }
         }
     }
@@ -327,58 +327,58 @@ public class FriendRecycledList : MonoBehaviour
 
     private GameObject GetPrefab(ItemType itemType, Vector2 position)
     {
-        GameObject gameObject = null;
+        GameObject row = null;
         switch (itemType)
         {
             case ItemType.InvitableFriend:
-                gameObject = GetFromPoolOrCreate(_invitableFriendsPooled, _invitableFriendPrefab);
+                row = GetFromPoolOrCreate(_invitableFriendsPooled, _invitableFriendPrefab);
                 break;
             case ItemType.InstalledFriend:
-                gameObject = GetFromPoolOrCreate(_installedFriendsPooled, _installedFriendPrefab);
+                row = GetFromPoolOrCreate(_installedFriendsPooled, _installedFriendPrefab);
                 break;
             case ItemType.Divider:
-                gameObject = GetFromPoolOrCreate(_dividersPooled, _dividerPrefab);
+                row = GetFromPoolOrCreate(_dividersPooled, _dividerPrefab);
                 break;
         }
-        gameObject.GetComponent<RectTransform>().anchoredPosition = position;
-        return gameObject;
+        row.GetComponent<RectTransform>().anchoredPosition = position;
+        return row;
     }
 
     private GameObject GetFromPoolOrCreate(List<GameObject> list, GameObject prefab)
     {
-        GameObject gameObject = list.FirstOrDefault();
-        if (gameObject == null)
+        GameObject row = list.FirstOrDefault();
+        if (row == null)
         {
             // New rows take the content's rotation; parent and scale are set below for both new
             // and pooled rows.
-            gameObject = UnityEngine.Object.Instantiate(position: Vector3.zero, original: prefab, rotation: _rect.rotation);
+            row = UnityEngine.Object.Instantiate(position: Vector3.zero, original: prefab, rotation: _rect.rotation);
         }
         else
         {
-            list.Remove(gameObject);
+            list.Remove(row);
         }
-        gameObject.transform.SetParent(_rect);
-        gameObject.transform.localScale = prefab.transform.localScale;
-        gameObject.SetActive(value: true);
-        return gameObject;
+        row.transform.SetParent(_rect);
+        row.transform.localScale = prefab.transform.localScale;
+        row.SetActive(value: true);
+        return row;
     }
 
-    private void RecyclePrefab(GameObject obj, ItemType itemType)
+    private void RecyclePrefab(GameObject row, ItemType itemType)
     {
         switch (itemType)
         {
             case ItemType.InvitableFriend:
-                _invitableFriendsPooled.Add(obj);
+                _invitableFriendsPooled.Add(row);
                 break;
             case ItemType.InstalledFriend:
-                _installedFriendsPooled.Add(obj);
+                _installedFriendsPooled.Add(row);
                 break;
             case ItemType.Divider:
-                _dividersPooled.Add(obj);
+                _dividersPooled.Add(row);
                 break;
         }
         // The pool list must match the type the row was taken out as.
-        obj.transform.SetParent(_pool);
-        obj.SetActive(value: false);
+        row.transform.SetParent(_pool);
+        row.SetActive(value: false);
     }
 }
