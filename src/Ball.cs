@@ -158,7 +158,7 @@ public class Ball : MonoBehaviour {
         Destroy(this.gameObject);
     }
 
-    public IEnumerator DestoyBallDelay(float sec)
+    public IEnumerator DestroyBallDelay(float sec)
     {
         yield return new WaitForSeconds(sec);
         DestroyBall(false);

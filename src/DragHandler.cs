@@ -50,7 +50,7 @@ public class DragHandler : MonoBehaviour {
 
     private List<NetworkMove> _moves = new List<NetworkMove>();
 
-    private IEnumerator currentDragRutine;
+    private IEnumerator currentDragRoutine;
     private int _tapCount;
     private bool isInTargetZone;
     private bool IsRandomDragActive;
@@ -180,8 +180,8 @@ public class DragHandler : MonoBehaviour {
 
     private void OnGameEnded(PlayerController playerController, GameResultType gameResultType)
     {
-        if (currentDragRutine != null)
-            StopCoroutine(currentDragRutine);
+        if (currentDragRoutine != null)
+            StopCoroutine(currentDragRoutine);
     }
 
     /// <summary>
@@ -291,12 +291,12 @@ public class DragHandler : MonoBehaviour {
                         if (GameManager.instance.GameLogic.CurrentWave >= 2)
                             return;
                         currentAIAngle = 0;
-                        currentDragRutine = RandomDrag(currentAIAngle);
+                        currentDragRoutine = RandomDrag(currentAIAngle);
                     } else {
                         currentAIAngle = player.autoShooter.ComputeShootAngle();
-                        currentDragRutine = BetterRandomDrag(currentAIAngle);
+                        currentDragRoutine = BetterRandomDrag(currentAIAngle);
                     }
-                    StartCoroutine(currentDragRutine);
+                    StartCoroutine(currentDragRoutine);
                 }
             }else if(player.ballsContainer.transform.childCount == 0 && player.shootHandler.Status == ShootHandler.ShootStatus.FreeToMove)
             {
@@ -500,7 +500,7 @@ public class DragHandler : MonoBehaviour {
     /// </summary>
     public void FireNow() {
         if (IsRandomDragActive) {
-            StopCoroutine(currentDragRutine);
+            StopCoroutine(currentDragRoutine);
             Angle = currentAIAngle;
             if (GameStateManager.Current.Type == GameStateType.PlayingGameplay) {
                 player.shootHandler.MakeLocalShoot(Angle);

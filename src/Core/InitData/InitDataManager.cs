@@ -51,7 +51,7 @@ namespace Core.InitData
             var confirmationPopUp = UIWindowManager.instance.GetWindow<UIWindowConfirmation>(UIWindowId.Confirmation);
             if (confirmationPopUp.isActiveAndEnabled)
             {
-                StartCoroutine(WaitFowWindow(confirmationPopUp));              
+                StartCoroutine(WaitForWindow(confirmationPopUp));              
                 return;
             }
             confirmationPopUp.Initialize(UIWindowConfirmation.Options.Ok | UIWindowConfirmation.Options.Cancel, Foundation.LocalizationService.Instance.Get("Update.Message", false), Foundation.LocalizationService.Instance.Get("Update.Title", false));
@@ -60,7 +60,7 @@ namespace Core.InitData
             confirmationPopUp.OpenAndLock();
         }
 
-        private IEnumerator WaitFowWindow(UIWindowConfirmation window)
+        private IEnumerator WaitForWindow(UIWindowConfirmation window)
         {
             while (window.isActiveAndEnabled)
             {
