@@ -116,7 +116,7 @@ public class Ball : MonoBehaviour {
         StartCoroutine(GoToTarget());
     }
 
-    private void OnCurrentTargetDestroyed(RowObject ob) {
+    private void OnCurrentTargetDestroyed(RowObject destroyedTarget) {
         // Unity's overloaded == treats a destroyed ball as null, so a late callback does nothing.
         if (this == null) {
             return;
@@ -158,7 +158,7 @@ public class Ball : MonoBehaviour {
         Destroy(this.gameObject);
     }
 
-    public IEnumerator DestoyBallDelay(float sec)
+    public IEnumerator DestroyBallDelay(float sec)
     {
         yield return new WaitForSeconds(sec);
         DestroyBall(false);
