@@ -12,10 +12,10 @@ public class HorizontalBonus : LineBonus
     {
         // Copies the row first, since taking damage may remove bricks from it while it is being
         // walked.
-        var brickInRow = Parent.ToList();
-        foreach (var overlapBonus in brickInRow)
+        var rowObjects = Parent.ToList();
+        foreach (var rowObject in rowObjects)
         {
-            var brick = overlapBonus as Brick;
+            var brick = rowObject as Brick;
             if (brick != null)
                 brick.CheckTakeDamage(ball);
         }
