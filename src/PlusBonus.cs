@@ -24,6 +24,6 @@ public class PlusBonus : RowObject, IDestroyable
 
     private void InstantiatePlusOneText()
     {
-        GameObject ps = Instantiate(Singleton<EffectPool>.instance.BallPlus1, transform.position, Quaternion.identity);
+        GameObject plusOneText = Instantiate(Singleton<EffectPool>.instance.BallPlus1, transform.position, Quaternion.identity);
     }
 }
