@@ -32,10 +32,10 @@ public class GameBounds : MonoBehaviour
         GameManager.instance.TopPlayer.onIsAlerted += PlayerIsAlerted;
     }
 
-    private void PlayerIsAlerted(PlayerController playerController, bool b)
+    private void PlayerIsAlerted(PlayerController playerController, bool isAlerted)
     {
         Animator animator = playerController.Type == PlayerType.Bottom ? bottomLine.GetComponent<Animator>() : upperLine.GetComponent<Animator>();
-        animator.SetBool("Danger", b);
+        animator.SetBool("Danger", isAlerted);
     }
 
     void Update()
@@ -70,15 +70,13 @@ public class GameBounds : MonoBehaviour
     /// </summary>
     public Vector2 centerLeftCorner()
     {
-        Vector2 temp = new Vector2(leftBound.transform.position.x + leftBoundSize().size.x / 2, (uppderBound.transform.position.y - upperBoundSize().size.y / 2 + (bottomBound.transform.position.y + bottomBoundSize().size.y / 2)) / 2);
-        return temp;
+        return new Vector2(leftBound.transform.position.x + leftBoundSize().size.x / 2, (uppderBound.transform.position.y - upperBoundSize().size.y / 2 + (bottomBound.transform.position.y + bottomBoundSize().size.y / 2)) / 2);
     }
 
     public Vector2 topLeftCorner()
     {
         // Inner face of the left wall and inner face of the top wall.
-        Vector2 temp = new Vector2(leftBound.transform.position.x + leftBoundSize().size.x / 2, (uppderBound.transform.position.y - upperBoundSize().size.y / 2));
-        return temp;
+        return new Vector2(leftBound.transform.position.x + leftBoundSize().size.x / 2, (uppderBound.transform.position.y - upperBoundSize().size.y / 2));
     }
 
     /// <summary>
@@ -88,47 +86,43 @@ public class GameBounds : MonoBehaviour
     public float GetWidth()
     {
         var leftSize = leftBoundSize().size.x;
-        var rigthSize = rightBoundSize().size.x;
+        var rightSize = rightBoundSize().size.x;
 
-        var width = Mathf.Abs((leftBound.transform.position.x + leftSize / 2) - (rightBound.transform.position.x - rigthSize / 2));
+        var width = Mathf.Abs((leftBound.transform.position.x + leftSize / 2) - (rightBound.transform.position.x - rightSize / 2));
         return width;
     }
 
     public Bounds leftBoundSize()
     {
-        Bounds temp = leftBound.GetComponent<BoxCollider2D>().bounds;
-        return temp;
+        return leftBound.GetComponent<BoxCollider2D>().bounds;
     }
 
     public Bounds rightBoundSize()
     {
-        Bounds temp = rightBound.GetComponent<BoxCollider2D>().bounds;
-        return temp;
+        return rightBound.GetComponent<BoxCollider2D>().bounds;
     }
 
     public Bounds upperBoundSize()
     {
-        Bounds temp = uppderBound.GetComponent<BoxCollider2D>().bounds;
-        return temp;
+        return uppderBound.GetComponent<BoxCollider2D>().bounds;
     }
 
     public Bounds bottomBoundSize()
     {
-        Bounds temp = bottomBound.GetComponent<BoxCollider2D>().bounds;
-        return temp;
+        return bottomBound.GetComponent<BoxCollider2D>().bounds;
     }
 
-    public void SetBoundsColor(Color _new_color)
+    public void SetBoundsColor(Color newColor)
     {
-        bottomBound.spriteRenderer.color = _new_color;
-        uppderBound.spriteRenderer.color = _new_color;
-        rightBound.spriteRenderer.color = _new_color;
-        leftBound.spriteRenderer.color = _new_color;
+        bottomBound.spriteRenderer.color = newColor;
+        uppderBound.spriteRenderer.color = newColor;
+        rightBound.spriteRenderer.color = newColor;
+        leftBound.spriteRenderer.color = newColor;
 
-        bottomLine.startColor = _new_color;
-        bottomLine.endColor = _new_color;
-        upperLine.startColor = _new_color;
-        upperLine.endColor = _new_color;
+        bottomLine.startColor = newColor;
+        bottomLine.endColor = newColor;
+        upperLine.startColor = newColor;
+        upperLine.endColor = newColor;
         // Recolouring resets visibility to the bottom player's turn.
         SetLinesToCurrentPlayer(PlayerType.Bottom);
 
