@@ -60,10 +60,10 @@ public abstract class RowObject : ObservableBehaviour, IHitable
         onDestroy = null;
     }
 
-    public void As<T>(Action<T> v) where T : class
+    public void As<T>(Action<T> action) where T : class
     {
-        var x = this as T;
-        if (x != null) v(x);
+        var typed = this as T;
+        if (typed != null) action(typed);
     }
 
     private void OnTriggerEnter2D(Collider2D coll)
@@ -85,12 +85,11 @@ public abstract class RowObject : ObservableBehaviour, IHitable
     /// </summary>
     public static RowObject CreateRowObject(ObjectType rowObjectToInstantiate)
     {
-        GameObject brickGo = (GameObject)Resources.Load("RowObjects/" + rowObjectToInstantiate.ToString());
-        if (brickGo != null)
+        GameObject rowObjectGo = (GameObject)Resources.Load("RowObjects/" + rowObjectToInstantiate.ToString());
+        if (rowObjectGo != null)
         {
-            brickGo = Instantiate(brickGo);
-            var t = brickGo.GetComponent<RowObject>();
-            return t;
+            rowObjectGo = Instantiate(rowObjectGo);
+            return rowObjectGo.GetComponent<RowObject>();
         }
 
         return null;
