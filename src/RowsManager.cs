@@ -76,8 +76,8 @@ public class RowsManager : MonoBehaviour
 	{
 		foreach(var row in rows)
         {
-            row.ForEach((Brick k )  => {
-               k.SetColorBasedOnLife();
+            row.ForEach((Brick brick )  => {
+               brick.SetColorBasedOnLife();
             });
         }
 	}
@@ -89,8 +89,8 @@ public class RowsManager : MonoBehaviour
     {
         foreach (var row in rows)
         {
-            row.ForEach((Brick k) => {
-                k.UpdateBorder();
+            row.ForEach((Brick brick) => {
+                brick.UpdateBorder();
             });
         }
     }
@@ -169,10 +169,10 @@ public class RowsManager : MonoBehaviour
             player.IsAlerted = true;
         }
     }
-    private void RemoveBrickFromAlertedBricks(RowObject ob)
+    private void RemoveBrickFromAlertedBricks(RowObject brick)
     {
-        this.alertedBricks.Remove(ob);
-        ob.onDestroy -= RemoveBrickFromAlertedBricks;
+        this.alertedBricks.Remove(brick);
+        brick.onDestroy -= RemoveBrickFromAlertedBricks;
         if (this.alertedBricks.Count == 0)
         {
             player.IsAlerted = false;
