@@ -68,11 +68,11 @@ public sealed class UniqePairGenerator
 	public static int [] n1;
 	public static int[] n2;
 
-	public UniqePairGenerator (int elem){
+	public UniqePairGenerator (int elementCount){
 		// This is the count of unordered pairs of distinct indices: 9 gives (81 - 9) / 2 = 36.
-		int lenght = (elem * elem - elem) / 2;
-		n1 = new int [lenght];
-		n2 = new int [lenght];
+		int pairCount = (elementCount * elementCount - elementCount) / 2;
+		n1 = new int [pairCount];
+		n2 = new int [pairCount];
 
 		int index = 0;
 		// Fills pairs (i, j) with i < j over 0..8, in the order (0,1), (0,2) … (7,8).
@@ -180,46 +180,46 @@ public class RowsGenerator
 	
 	public Row GenerateRow(Assets.Scripts.GameLogic logic)
 	{
-		var list = new List<RowObjectModel>();
+		var models = new List<RowObjectModel>();
 
 		
-		foreach(var w in weights)
+		foreach(var weight in weights)
 		{
 			// Each weight entry is an independent chance per row, so a row can hold anywhere from
 			// zero objects to one object per entry.
-			if(Random.NextDouble() < w.Weight)
+			if(Random.NextDouble() < weight.Weight)
 			{
-				if(w.BoardElements.Length > 1)
+				if(weight.BoardElements.Length > 1)
 				{
-					var ob = w.BoardElements[Random.Next(0,w.BoardElements.Length)];
+					var objectType = weight.BoardElements[Random.Next(0,weight.BoardElements.Length)];
 
-					list.Add(GetModelFromObject(logic, ob));
+					models.Add(GetModelFromObject(logic, objectType));
 				}
 				else
 				{
-					list.Add(GetModelFromObject(logic, w.BoardElements[0]));
+					models.Add(GetModelFromObject(logic, weight.BoardElements[0]));
 				}
 			}
 		}
 
 		// Keeps at most 9 objects in weight-list order, so entries late in the list are the ones
 		// dropped.
-		list = list.Take(9).ToList();
+		models = models.Take(9).ToList();
 		
 		
 		// Pads to exactly 9 slots with Empty so the shuffle spreads the objects over every
 		// position.
-		while (list.Count < 9)
-			list.Add(new RowObjectModel(ObjectType.Empty));
+		while (models.Count < 9)
+			models.Add(new RowObjectModel(ObjectType.Empty));
 				
-		Utils.Shuffle(Random, list);
+		Utils.Shuffle(Random, models);
 			
 
 		var row = Row.CreateRow(manager);		
 		
 		for(int k = 0; k < 9; k++)
 		{			
-			var model = list[k];
+			var model = models[k];
 			// Position is the slot index 0..8 after the shuffle.
 			model.Position = k;
             
@@ -230,11 +230,11 @@ public class RowsGenerator
 		return row;
 	}
 
-	public RowObjectModel GetModelFromObject(Assets.Scripts.GameLogic logic, ObjectType ob)
+	public RowObjectModel GetModelFromObject(Assets.Scripts.GameLogic logic, ObjectType objectType)
 	{
-		if(ob.IsBrick())
+		if(objectType.IsBrick())
 		{
-			var brickModel = new BrickObjectModel(ob);
+			var brickModel = new BrickObjectModel(objectType);
 
 			brickModel.Value = GetBlockHP (logic.CurrentWave);
 		
@@ -256,41 +256,41 @@ public class RowsGenerator
 			return brickModel;
 		}
 
-		return new RowObjectModel(ob);
+		return new RowObjectModel(objectType);
 	}
 	public float brickSideSize ()
 	{
-        int nubmerOfRows = 10;
+        int gapCount = 10;
 		// Nine bricks with ten gaps, one at each edge and eight between them: a width of 9.2 gives
 		// (9.2 - 0.2) / 9 = 1.
-		return (GameBounds.instance.GetWidth () - (spaceBetweenEachBrick * (nubmerOfRows))) / 9;
+		return (GameBounds.instance.GetWidth () - (spaceBetweenEachBrick * (gapCount))) / 9;
 	}
     float _blockScaleAdjustment = 0.95f;
 	Vector2 CalculateBrickScaleBasedOnNumberOfBricksPerRow ()
 	{
-		var bk = RowObject.CreateRowObject (ObjectType.Brick) as Brick;
+		var brick = RowObject.CreateRowObject (ObjectType.Brick) as Brick;
 		// Placed far off screen so the temporary brick is never visible before it is destroyed.
-		bk.transform.position = new Vector3 (10000, 10000, 10000);
+		brick.transform.position = new Vector3 (10000, 10000, 10000);
 		Vector2 newBrickScale = new Vector2();
 		float side = brickSideSize ();
 		// Scales the sprite's world width to the side size, then to 95% of that. The y scale
 		// copies x to keep the brick square.
-		newBrickScale.x = _blockScaleAdjustment * (bk.transform.localScale.x * side) / bk.spriteRenderer.bounds.size.x;
+		newBrickScale.x = _blockScaleAdjustment * (brick.transform.localScale.x * side) / brick.spriteRenderer.bounds.size.x;
 		newBrickScale.y = newBrickScale.x;
-		GameObject.Destroy (bk.gameObject);
+		GameObject.Destroy (brick.gameObject);
 		return newBrickScale;
 	}
     public void SpawnBounceBonusAtCenterX(float y)
     {
         Row bounceBonusRow = Row.CreateRow(manager);
-        RowObject ob = RowObject.CreateRowObject(ObjectType.BounceBonus);
+        RowObject bounceBonus = RowObject.CreateRowObject(ObjectType.BounceBonus);
         Vector2 pos = new Vector2();
-        ob.transform.localScale = calculatedBrickScale;
+        bounceBonus.transform.localScale = calculatedBrickScale;
         pos.x = 0;
         pos.y = y;
-        ob.transform.position = pos;
-        bounceBonusRow.Add(ob);
-        ob.transform.SetParent(bounceBonusRow.transform);
+        bounceBonus.transform.position = pos;
+        bounceBonusRow.Add(bounceBonus);
+        bounceBonus.transform.SetParent(bounceBonusRow.transform);
     }
 
 }
