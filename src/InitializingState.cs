@@ -9,13 +9,13 @@ public class InitializingState : GameState
     /// Started in Awake, not Enter, so the logged time runs from this object waking to the first
     /// Exit.
     /// </summary>
-    private Stopwatch s;
+    private Stopwatch loadingStopwatch;
 
     protected override void Awake()
     {
         base.Awake();
 
-        s = Stopwatch.StartNew();
+        loadingStopwatch = Stopwatch.StartNew();
     }
 
     public override void Enter()
@@ -41,8 +41,8 @@ public class InitializingState : GameState
     public override void Exit()
     {
         base.Exit();
-        s.Stop();
+        loadingStopwatch.Stop();
 
-        AnalyticsManager.LogTiming("Loading", "Game", s.ElapsedMilliseconds);
+        AnalyticsManager.LogTiming("Loading", "Game", loadingStopwatch.ElapsedMilliseconds);
     }
 }
