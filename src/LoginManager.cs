@@ -141,8 +141,8 @@ public class LoginManager : Singleton<LoginManager>
             return " daj tekst";
         }
 
-        var ob = FindObjectsOfType<GameObject>();
-        foreach (var gameObject in ob)
+        var allObjects = FindObjectsOfType<GameObject>();
+        foreach (var gameObject in allObjects)
         {
             if (gameObject.name.Contains(args[1]))
             {
