@@ -273,10 +273,10 @@ public class NetworkGame : Singleton<NetworkGame>
     public void ClearWantToPlayAgain()
     {
         // The flag is cleared after a 3 second delay, not at once.
-        StartCoroutine(WaitToClearWantToPlayGagain());
+        StartCoroutine(WaitToClearWantToPlayAgain());
     }
 
-    IEnumerator WaitToClearWantToPlayGagain()
+    IEnumerator WaitToClearWantToPlayAgain()
     {
         yield return new WaitForSeconds(3);
         client.ClearWantToPlayAgain();
