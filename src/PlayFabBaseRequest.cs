@@ -6,9 +6,9 @@ using PlayFab.ClientModels;
 using UnityEngine;
 using PlayFab.Json;
 
-public class PlayFabBaseRequest<T2> where T2 : class
+public class PlayFabBaseRequest<TResponse> where TResponse : class
 {
-  private Action<T2> onResponse;
+  private Action<TResponse> onResponse;
   private string actionId;
 
   public PlayFabBaseRequest(string ActionId) { this.actionId = ActionId; }
@@ -16,7 +16,7 @@ public class PlayFabBaseRequest<T2> where T2 : class
   /// <summary>
   /// Each call replaces the stored callback, so reusing one instance drops the earlier callback.
   /// </summary>
-  public void Call(Action<T2> onResponseAction = null)
+  public void Call(Action<TResponse> onResponseAction = null)
   {
     this.onResponse = onResponseAction;
 
@@ -48,10 +48,10 @@ public class PlayFabBaseRequest<T2> where T2 : class
     }
 
     // A missing or mismatched FunctionResult yields null through the as cast.
-    T2 obj = SimpleJsonInstance.ApiSerializerStrategy.DeserializeObject(result.FunctionResult, typeof(T2)) as T2;
-    this.OnResponse(obj);
+    TResponse response = SimpleJsonInstance.ApiSerializerStrategy.DeserializeObject(result.FunctionResult, typeof(TResponse)) as TResponse;
+    this.OnResponse(response);
     if (this.onResponse != null)
-      this.onResponse(obj);
+      this.onResponse(response);
   }
 
   private void ErrorCallback(PlayFabError error)
@@ -72,11 +72,11 @@ public class PlayFabBaseRequest<T2> where T2 : class
     }
   }
 
-  protected virtual void OnResponse(T2 response)
+  protected virtual void OnResponse(TResponse response)
   {
   }
   
-  public virtual T2 OnOfflineResponse()
+  public virtual TResponse OnOfflineResponse()
   {
     return null;
   }
