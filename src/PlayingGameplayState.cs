@@ -28,7 +28,7 @@ public class PlayingGameplayState : GameState
             recorder = new BattleRecorder(RowsGenerator.Seed, GameManager.instance.BottomPlayer, GameManager.instance.TopPlayer);
         }
 
-        string botName = string.Empty;
+        string opponentId = string.Empty;
 
         // Tutorial and offline games return before the start request, entry fee and game count, so
         // they cost nothing and are not counted.
@@ -49,14 +49,14 @@ public class PlayingGameplayState : GameState
         {
             GameManager.instance.InitializeLocalProfileInfo();
             // For a local bot game the opponent id sent to the server is the fixed name "Bot".
-            botName = "Bot";
+            opponentId = "Bot";
         }
         else
         {
-            botName = NetworkGame.instance.remotePlayer.PlayerProps.PlayfabId;
+            opponentId = NetworkGame.instance.remotePlayer.PlayerProps.PlayfabId;
         }
 
-        PlayFabStartGameRequest playFabStartGameRequest = new PlayFabStartGameRequest(ArenaManager.instance.CurrentArena.Id, botName, UserProfileManager.instance.CurrentUser.Settings.Ball);
+        PlayFabStartGameRequest playFabStartGameRequest = new PlayFabStartGameRequest(ArenaManager.instance.CurrentArena.Id, opponentId, UserProfileManager.instance.CurrentUser.Settings.Ball);
         playFabStartGameRequest.Call();
 
         UserProfileManager.instance.CurrentUser.Statistics.Total_Games++;
@@ -175,12 +175,12 @@ sealed class BattleRecorder
     private IEnumerator PlayReplay()
     {
         isPlayingReplay = true;
-        GameManager ga = GameManager.instance;
-        ga.mode = mode;
+        GameManager gameManager = GameManager.instance;
+        gameManager.mode = mode;
         if(top!=null)
-            ga.TopPlayer.PlayerProps = top;
+            gameManager.TopPlayer.PlayerProps = top;
         if(bottom!=null)
-            ga.BottomPlayer.PlayerProps = bottom;
+            gameManager.BottomPlayer.PlayerProps = bottom;
         ArenaSkinManager.instance.SetSkinById(ArenaSkinId);
         RowsGenerator.Random = Random;
         GameManager.instance.Pvp = true;
@@ -191,7 +191,7 @@ sealed class BattleRecorder
         while (move < shoots.Count)
         {
             Shoot shoot = shoots[move];
-            if (ga.currentPlayer.Type == shoot.player && ga.currentPlayer.shootHandler.Status == ShootHandler.ShootStatus.WaitingForShoot)
+            if (gameManager.currentPlayer.Type == shoot.player && gameManager.currentPlayer.shootHandler.Status == ShootHandler.ShootStatus.WaitingForShoot)
             {
                 // One second passes before every replayed shot, and play may have ended during
                 // that wait.
@@ -200,7 +200,7 @@ sealed class BattleRecorder
                 {
                     break;
                 }
-                ga.currentPlayer.shootHandler.MakeLocalShoot(shoot.angle);
+                gameManager.currentPlayer.shootHandler.MakeLocalShoot(shoot.angle);
                 move++;
             }
             // Yields a frame even when no shot fits, so waiting for the right player never blocks
