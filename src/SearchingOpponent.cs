@@ -55,10 +55,10 @@ public class SearchingOpponent : GameState
     /// A plain Disconnect status is ignored; any other status, or a token failure, reloads the
     /// whole game.
     /// </summary>
-    private void OnDisconnect(StatusCode obj)
+    private void OnDisconnect(StatusCode statusCode)
     {
         //client.Disconnect fires this sometimes
-        if (obj == StatusCode.Disconnect)
+        if (statusCode == StatusCode.Disconnect)
         {
             return;
         }
@@ -69,12 +69,12 @@ public class SearchingOpponent : GameState
 
     public void CheckUserCurrency()
     {
-        GetPlayerCombinedInfoRequest getChecker = new GetPlayerCombinedInfoRequest()
+        GetPlayerCombinedInfoRequest request = new GetPlayerCombinedInfoRequest()
         { InfoRequestParameters = new GetPlayerCombinedInfoRequestParams() { GetUserVirtualCurrency = true } };
-        PlayFabClientAPI.GetPlayerCombinedInfo(getChecker, ChecUserCurrencyCallback, PlayFabCalls.OnPlayFabCallbackError);
+        PlayFabClientAPI.GetPlayerCombinedInfo(request, CheckUserCurrencyCallback, PlayFabCalls.OnPlayFabCallbackError);
     }
 
-    private void ChecUserCurrencyCallback(GetPlayerCombinedInfoResult result)
+    private void CheckUserCurrencyCallback(GetPlayerCombinedInfoResult result)
     {
         // Throws if the payload has no "SC" entry.
         int currency = result.InfoResultPayload.UserVirtualCurrency["SC"];
