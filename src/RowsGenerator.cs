@@ -76,8 +76,8 @@ public sealed class UniqePairGenerator
 
 		int index = 0;
 		// Fills pairs (i, j) with i < j over 0..8, in the order (0,1), (0,2) … (7,8).
-		for (int i = 0; i < 9; i ++) {
-			for (int j = i+1; j < 9; j ++) {
+		for (int i = 0; i < PlayerBoard.NumberOfBrickPerRow; i ++) {
+			for (int j = i+1; j < PlayerBoard.NumberOfBrickPerRow; j ++) {
 				if (i == j)
 					continue;
 				n1 [index] = i;
@@ -98,7 +98,7 @@ public class RowsGenerator
 {
 	RowsManager manager;
 	public PlayerController player;
-	static UniqePairGenerator pairGenerator = new UniqePairGenerator (9);
+	static UniqePairGenerator pairGenerator = new UniqePairGenerator (PlayerBoard.NumberOfBrickPerRow);
 
 	public const float spaceBetweenEachBrick = 0.02f;
 	public static Vector2 calculatedBrickScale;
@@ -204,12 +204,12 @@ public class RowsGenerator
 
 		// Keeps at most 9 objects in weight-list order, so entries late in the list are the ones
 		// dropped.
-		models = models.Take(9).ToList();
+		models = models.Take(PlayerBoard.NumberOfBrickPerRow).ToList();
 		
 		
 		// Pads to exactly 9 slots with Empty so the shuffle spreads the objects over every
 		// position.
-		while (models.Count < 9)
+		while (models.Count < PlayerBoard.NumberOfBrickPerRow)
 			models.Add(new RowObjectModel(ObjectType.Empty));
 				
 		Utils.Shuffle(Random, models);
@@ -217,7 +217,7 @@ public class RowsGenerator
 
 		var row = Row.CreateRow(manager);		
 		
-		for(int k = 0; k < 9; k++)
+		for(int k = 0; k < PlayerBoard.NumberOfBrickPerRow; k++)
 		{			
 			var model = models[k];
 			// Position is the slot index 0..8 after the shuffle.
@@ -263,7 +263,7 @@ public class RowsGenerator
         int gapCount = 10;
 		// Nine bricks with ten gaps, one at each edge and eight between them: a width of 9.2 gives
 		// (9.2 - 0.2) / 9 = 1.
-		return (GameBounds.instance.GetWidth () - (spaceBetweenEachBrick * (gapCount))) / 9;
+		return (GameBounds.instance.GetWidth () - (spaceBetweenEachBrick * (gapCount))) / PlayerBoard.NumberOfBrickPerRow;
 	}
     float _blockScaleAdjustment = 0.95f;
 	Vector2 CalculateBrickScaleBasedOnNumberOfBricksPerRow ()
