@@ -65,14 +65,14 @@ public sealed class UniqePairGenerator
 	/// <summary>
 	/// These arrays are static, so each construction replaces the pairs for every instance.
 	/// </summary>
-	public static int [] n1;
-	public static int[] n2;
+	public static int [] firstSlots;
+	public static int[] secondSlots;
 
 	public UniqePairGenerator (int elementCount){
 		// This is the count of unordered pairs of distinct indices: 9 gives (81 - 9) / 2 = 36.
 		int pairCount = (elementCount * elementCount - elementCount) / 2;
-		n1 = new int [pairCount];
-		n2 = new int [pairCount];
+		firstSlots = new int [pairCount];
+		secondSlots = new int [pairCount];
 
 		int index = 0;
 		// Fills pairs (i, j) with i < j over 0..8, in the order (0,1), (0,2) … (7,8).
@@ -80,8 +80,8 @@ public sealed class UniqePairGenerator
 			for (int j = i+1; j < PlayerBoard.NumberOfBrickPerRow; j ++) {
 				if (i == j)
 					continue;
-				n1 [index] = i;
-				n2 [index] = j;
+				firstSlots [index] = i;
+				secondSlots [index] = j;
 				index ++;
 			}
 		}
@@ -89,9 +89,9 @@ public sealed class UniqePairGenerator
 
 	public void GetRandomPair (out int p1, out int p2, System.Random random){
 		// Every stored pair is equally likely, and p1 is always less than p2.
-		int index = random.Next (n1.Length);
-		p1 = n1 [index];
-		p2 = n2 [index];
+		int index = random.Next (firstSlots.Length);
+		p1 = firstSlots [index];
+		p2 = secondSlots [index];
 	}
 }
 public class RowsGenerator 
