@@ -44,8 +44,8 @@ public class TouchPoint : MonoBehaviour {
 		localPlayer.dragHandler.onDragingChange += DragHandlerOnDragingChange;
 	}
 
-	private void DragHandlerOnDragingChange(bool b) {
-		if (b) {
+	private void DragHandlerOnDragingChange(bool isDragging) {
+		if (isDragging) {
 			Show();
 		} else {
 			Hide();
@@ -61,10 +61,10 @@ public class TouchPoint : MonoBehaviour {
 		// Position is taken only on the first Show after a Hide, so the marker stays where the
 		// drag began.
 		if (canSetNewTouchPoint) {
-			Vector3 result = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector3 touchPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			// Keeps the marker's original depth instead of the camera-derived z.
-			result.z = originalPosition.z;
-			transform.position = result;
+			touchPosition.z = originalPosition.z;
+			transform.position = touchPosition;
 		}
 
 		canSetNewTouchPoint = false;
