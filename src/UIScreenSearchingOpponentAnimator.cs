@@ -27,9 +27,9 @@ public class UIScreenSearchingOpponentAnimator : MonoBehaviour
 	{
 		// Leaving the search screen cancels all three tweens, so a pending completion callback
 		// cannot start the roulette later.
-		UIScreenManager.instance.onUIScreenChange += (id1, id2) =>
+		UIScreenManager.instance.onUIScreenChange += (previous, current) =>
 		{
-			if (id1 != UIScreenId.SearchingOpponent) { return; }
+			if (previous != UIScreenId.SearchingOpponent) { return; }
 			
 			LeanTween.cancel(_vsTransform.gameObject);
 			LeanTween.cancel(_opponentTransform.gameObject);
