@@ -270,28 +270,28 @@ public class UIScreenInGame : UIScreen
     #endregion
     #region Animators
 
-    UIFloatText lastFloatTex = null;
+    UIFloatText _lastFloatText = null;
     private void ShowTurnInfoText(bool isLocal, bool doNotStack = false)
     {
         // With doNotStack, a floating turn text is only created if none has been created yet on
         // this screen.
-        if (doNotStack && lastFloatTex != null)
+        if (doNotStack && _lastFloatText != null)
         {
             return;
         }
 
-        lastFloatTex = UIFloatText.Instantiate(ZenleRix.Singleton<UIScreenManager>.instance.GetTopScreenRect());
+        _lastFloatText = UIFloatText.Instantiate(ZenleRix.Singleton<UIScreenManager>.instance.GetTopScreenRect());
         if (!isLocal)
         {
             ZenleRix.Singleton<SoundManager>.instance.PlaySound(SoundId.Turn_Opponent);
             // Opponent prompt is drawn at offset 300 in a dark red tint; the local prompt uses
             // -300.
-            lastFloatTex.Show(LocalizationService.Instance.Get("Text.OpponentsTurn"), new Color(0.5f, 0.17578125f, 0.203125f, 0.5f), 300f);
+            _lastFloatText.Show(LocalizationService.Instance.Get("Text.OpponentsTurn"), new Color(0.5f, 0.17578125f, 0.203125f, 0.5f), 300f);
         }
         else
         {
             ZenleRix.Singleton<SoundManager>.instance.PlaySound(SoundId.Turn_Local);
-            lastFloatTex.Show(LocalizationService.Instance.Get("Text.YourTurn"), -300f);
+            _lastFloatText.Show(LocalizationService.Instance.Get("Text.YourTurn"), -300f);
         }
     }
 
