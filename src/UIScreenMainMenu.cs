@@ -21,7 +21,7 @@ public class UIScreenMainMenu : UIScreen
 	[SerializeField] ScrollSnapRect _arenaScrollSnap = null;
 	[SerializeField] int experienceTest = 0;
 	public ObservableList<Arena> Arenas;
-	private UIFloatText lastFloatTex;
+	private UIFloatText _lastFloatText;
 	
 	private UserProfile _userProfile;
 	private BallItem _currentBall;
@@ -131,9 +131,9 @@ public class UIScreenMainMenu : UIScreen
 		LoginManager.instance.OnUseGooglePlayServices += OnUseGooglePlayServices;
 	}
 	
-	private void OnUseGooglePlayServices(bool b)
+	private void OnUseGooglePlayServices(bool useGooglePlayServices)
 	{
-		NotifyProperty("PlayServicesButtonIsVisible", !b);
+		NotifyProperty("PlayServicesButtonIsVisible", !useGooglePlayServices);
 	}
 	
 	//---------------------------------------------------------------------------------------------
@@ -345,7 +345,7 @@ public class UIScreenMainMenu : UIScreen
     
     [SerializeField] Image NewsfeedIcon = null;
     [SerializeField] Animator NewsfeedAnimator = null;
-    private int _newsfeedHasMessagesCount;
+    private int _newsfeedMessagesCount;
     private bool _newsfeedHasMessages;
     
     public void OnNewsfeedClick()
@@ -376,11 +376,11 @@ public class UIScreenMainMenu : UIScreen
 
     public int NewsfeedMessagesCount
     {
-	    get { return _newsfeedHasMessagesCount; }
+	    get { return _newsfeedMessagesCount; }
 	    set
 	    {
-		    if (_newsfeedHasMessagesCount == value) { return; }
-		    _newsfeedHasMessagesCount = value;
+		    if (_newsfeedMessagesCount == value) { return; }
+		    _newsfeedMessagesCount = value;
 		    // The count drives the has-messages flag: any positive count turns the highlight on.
 		    NewsfeedHasMessages = value > 0;
 		    NotifyProperty("NewsfeedMessagesCount", value);
@@ -417,10 +417,10 @@ public class UIScreenMainMenu : UIScreen
 		{
 	    	SoundManager.instance.PlaySound(SoundId.Button_Tap);
 			// Only one float text at a time; repeated taps while it exists add no more.
-			if (lastFloatTex == null)
+			if (_lastFloatText == null)
 			{
-				lastFloatTex = UIFloatText.Instantiate(UIScreenManager.instance.GetTopScreenRect());
-				lastFloatTex.Show(LocalizationService.Instance.Get("Play.LevelUpPlease"), new Color(0.5f, 0.17578125f, 0.203125f,0.5f), 200);
+				_lastFloatText = UIFloatText.Instantiate(UIScreenManager.instance.GetTopScreenRect());
+				_lastFloatText.Show(LocalizationService.Instance.Get("Play.LevelUpPlease"), new Color(0.5f, 0.17578125f, 0.203125f,0.5f), 200);
 			}
 
 			return;
