@@ -82,14 +82,14 @@ public class UIWindowArenaChallenge : UIWindow
         }
     }
 
-    private void OnResponseAction(PlayFabGetPlayerInfoRequest.Response r)
+    private void OnResponseAction(PlayFabGetPlayerInfoRequest.Response response)
     {
         foreach (var arena in Arenas)
         {
-            arena.OverrideLevel(r.Level);
+            arena.OverrideLevel(response.Level);
         }
-        OpponentPlayer.Level = r.Level;
-        OpponentPlayer.SoftCurrency = r.SC;
+        OpponentPlayer.Level = response.Level;
+        OpponentPlayer.SoftCurrency = response.SC;
     }
 
     public void OnPlayClick(string arenaId = null)
@@ -104,24 +104,24 @@ public class UIWindowArenaChallenge : UIWindow
         // arena.
         if (UserProfileManager.instance.CurrentUser.Inventory.SoftCurrency < arena.EntryFee)
         {
-            UIWindowNotEnoughFunds w = UIWindowManager.instance.GetWindow<UIWindowNotEnoughFunds>(UIWindowId.NotEnoughFunds);
-            w.Initialize(false, delegate
+            UIWindowNotEnoughFunds window = UIWindowManager.instance.GetWindow<UIWindowNotEnoughFunds>(UIWindowId.NotEnoughFunds);
+            window.Initialize(false, delegate
             {
                 UIWindowShop shop = UIWindowManager.instance.GetWindow<UIWindowShop>(UIWindowId.Shop);
                 shop.Initialize(ItemClass.SCPack);
                 shop.Open();
             });
-            w.Open();
+            window.Open();
         }
         else
         {
             if (LocalPlayer.Level < arena.UnlockLevel)
             {
                 // Only one level-up hint is created while the last one is still referenced.
-                if (lastFloatTex == null)
+                if (_lastFloatText == null)
                 {
-                    lastFloatTex = UIFloatText.Instantiate(UIScreenManager.instance.GetTopScreenRect());
-                    lastFloatTex.Show(Foundation.LocalizationService.Instance.Get("Play.LevelUpPlease"), new Color(0.5f, 0.17578125f, 0.203125f, 0.5f), 200);
+                    _lastFloatText = UIFloatText.Instantiate(UIScreenManager.instance.GetTopScreenRect());
+                    _lastFloatText.Show(Foundation.LocalizationService.Instance.Get("Play.LevelUpPlease"), new Color(0.5f, 0.17578125f, 0.203125f, 0.5f), 200);
                 }
             }
             else
@@ -143,16 +143,16 @@ public class UIWindowArenaChallenge : UIWindow
         }
     }
 
-    UIFloatText lastFloatTex = null;
+    UIFloatText _lastFloatText = null;
     public override void Close()
     {
         // Restores every arena to the local player's own level, undoing any override from the
         // opponent's level.
-        UserProfile cup = UserProfileManager.instance.CurrentUser;
-        int lvl = cup.Data.Level;
+        UserProfile currentUser = UserProfileManager.instance.CurrentUser;
+        int level = currentUser.Data.Level;
         foreach (var arena in Arenas)
         {
-            arena.OverrideLevel(lvl);
+            arena.OverrideLevel(level);
         }
         base.Close();
     }
