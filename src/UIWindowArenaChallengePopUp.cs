@@ -572,7 +572,7 @@ public class UIWindowArenaChallengePopUp : UIWindow
     /// <summary>
     /// Keyed by PopUpData.Type, so a lower enum value is dequeued first.
     /// </summary>
-    PriorityQueue<PopUpData.Type, PopUpData> quque = new PriorityQueue<PopUpData.Type, PopUpData>();
+    PriorityQueue<PopUpData.Type, PopUpData> queue = new PriorityQueue<PopUpData.Type, PopUpData>();
     PopUpData currentData;
 
     /// <summary>
@@ -586,11 +586,11 @@ public class UIWindowArenaChallengePopUp : UIWindow
         // at most one pending notice of this kind or better. Example: queuing ChallengeReceived
         // (1) removes a pending FriendOnline (3) for that player but keeps a pending CantPlay
         // (-1).
-        uiWindow.quque.Remove(s => s.PlayerId == popUp.PlayerId && s.PopUpType >= popUp.PopUpType);
+        uiWindow.queue.Remove(s => s.PlayerId == popUp.PlayerId && s.PopUpType >= popUp.PopUpType);
 
         // important only changes the queue position; the notice keeps its own PopUpType for the
         // removal and replacement rules.
-        uiWindow.quque.Enqueue(popUp, important ? PopUpData.Type.Important : popUp.PopUpType);
+        uiWindow.queue.Enqueue(popUp, important ? PopUpData.Type.Important : popUp.PopUpType);
 
         // Closing a less important notice for the same player lets the new one take its place
         // through the hidden event.
@@ -603,7 +603,7 @@ public class UIWindowArenaChallengePopUp : UIWindow
     {
         var uiWindow = UIWindowManager.instance.GetWindow<UIWindowArenaChallengePopUp>(UIWindowId.ArenaChallengePopUp);
 
-        uiWindow.quque.Remove(s => s.PopUpType == popUpType);
+        uiWindow.queue.Remove(s => s.PopUpType == popUpType);
     }
 
     void HideIfDisplayingCurrentPlayerbutLowerPriority(string playerId, PopUpData.Type priority)
@@ -655,13 +655,13 @@ public class UIWindowArenaChallengePopUp : UIWindow
     {
         // Nothing is shown while a notice is already open or before the friend list is loaded,
         // since texts and avatars depend on it.
-        if (quque.IsEmpty() || gameObject.activeInHierarchy || !FacebookFriendsManager.instance.FriendsInitialized)
+        if (queue.IsEmpty() || gameObject.activeInHierarchy || !FacebookFriendsManager.instance.FriendsInitialized)
             return;
 
         if (GameStateManager.Current.Type == GameStateType.Initializing || GameStateManager.Current.Type == GameStateType.SearchingOpponent || OfflineManager.IsOutdated)
             return;
 
-        var item = quque.Dequeue();
+        var item = queue.Dequeue();
 
         if (item == null)
         {
