@@ -224,9 +224,9 @@ public class UIWindowLevelUp : UIWindow
 		_experienceLeftToAdd -= diff;
 
 		float time = _progressAnimationTime * (target - Experience) / MaxExperience;
-		var t = LeanTween.value(Experience, target, time).setOnUpdate((float val) =>
+		LeanTween.value(Experience, target, time).setOnUpdate((float value) =>
 			{
-				Experience = Mathf.RoundToInt(val);
+				Experience = Mathf.RoundToInt(value);
 			}).setOnComplete(DelayedExperienceAddSimulation).setDelay(delay);
 	}
 
@@ -235,9 +235,9 @@ public class UIWindowLevelUp : UIWindow
 		// The trailing bar catches up in a duration proportional to the gap as a fraction of the
 		// whole bar.
 		float time = _delayedProgressAnimationTime * (Experience - DelayedExperience) / MaxExperience;
-		var t = LeanTween.value(DelayedExperience, Experience, time).setOnUpdate((float val) =>
+		LeanTween.value(DelayedExperience, Experience, time).setOnUpdate((float value) =>
 		{
-			DelayedExperience = Mathf.RoundToInt(val);
+			DelayedExperience = Mathf.RoundToInt(value);
 		}).setOnComplete(CheckLevelUp);
 
 	}
@@ -254,14 +254,14 @@ public class UIWindowLevelUp : UIWindow
 		Assets.Scripts.User.UserProfile.Current.Data.Level = Level;
 		AchievementManager.OnLevelGain(Level);
 
-		((Transform)_levelUpIconTransform).localPosition = ((Transform)_levelUpFromTransform).localPosition;
-		LeanTween.moveLocal(((Component)_levelUpIconTransform).gameObject, Vector3.zero, _levelUpIconShowTime).setEaseInCubic().setOnComplete(CheckHCReward);
+		_levelUpIconTransform.localPosition = _levelUpFromTransform.localPosition;
+		LeanTween.moveLocal(_levelUpIconTransform.gameObject, Vector3.zero, _levelUpIconShowTime).setEaseInCubic().setOnComplete(CheckHCReward);
 	}
 
 	private void ShowBadge()
 	{
 		FlashEffectTriggered = true;
-		LeanTween.scaleX(((Component)_badgeTransform).gameObject, 1, _badgeShowTime).setEaseOutCubic().setOnComplete(CheckHCReward);
+		LeanTween.scaleX(_badgeTransform.gameObject, 1, _badgeShowTime).setEaseOutCubic().setOnComplete(CheckHCReward);
 	}
 
 	private void CheckHCReward()
@@ -270,9 +270,9 @@ public class UIWindowLevelUp : UIWindow
 		FlashEffectTriggered = true;
 
 		HCRewardAvailable = true;
-		((Transform)_hcReceivedPanelTransform).position = ((Transform)_hcReceivedPanelFrom).position;
+		_hcReceivedPanelTransform.position = _hcReceivedPanelFrom.position;
 
-		LeanTween.move(((Component)_hcReceivedPanelTransform).gameObject, (Transform)_hcReceivedPanelTo, _rewardsSlideTime).setEaseInCubic().setOnComplete(CheckArenaUnlocked);
+		LeanTween.move(_hcReceivedPanelTransform.gameObject, _hcReceivedPanelTo, _rewardsSlideTime).setEaseInCubic().setOnComplete(CheckArenaUnlocked);
 	}
 
 	private void CheckArenaUnlocked()
@@ -290,9 +290,9 @@ public class UIWindowLevelUp : UIWindow
 		else
 		{
 			ArenaUnlocked = true;
-			((Transform)_arenaUnlockedPanelTransform).position = ((Transform)_arenaUnlockedPanelFrom).position;
+			_arenaUnlockedPanelTransform.position = _arenaUnlockedPanelFrom.position;
 
-			LeanTween.move(((Component)_arenaUnlockedPanelTransform).gameObject, (Transform)_arenaUnlockedPanelTo, _rewardsSlideTime).setEaseInCubic().setOnComplete(RaiseLevel);
+			LeanTween.move(_arenaUnlockedPanelTransform.gameObject, _arenaUnlockedPanelTo, _rewardsSlideTime).setEaseInCubic().setOnComplete(RaiseLevel);
 		}
 	}
 
