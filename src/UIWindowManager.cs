@@ -50,8 +50,7 @@ public class UIWindowManager : Singleton<UIWindowManager>
 
 	public T GetWindow<T>(UIWindowId id) where T: UIWindow
 	{
-		var window = _windows[id] as T;
-		return window;
+		return _windows[id] as T;
 	}
 
     public void OpenWindow(UIWindowId id)
