@@ -3,19 +3,19 @@ using UnityEngine;
 
 public class UIWindowNotEnoughFunds : UIWindow
 {
-    private bool _isSC;
+    private bool _isHC;
     private Action _callback;
     private bool _clicked;
     
     /// <summary>
-    /// True means hard currency even though the field is called _isSC.
+    /// True means hard currency.
     /// </summary>
     public bool IsHC
     {
-        get { return _isSC; }
+        get { return _isHC; }
         set
         {
-            _isSC = value;
+            _isHC = value;
             NotifyProperty("IsHC", value);
         }
     }
