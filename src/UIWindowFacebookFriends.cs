@@ -166,11 +166,11 @@ public class UIWindowFacebookFriends : UIWindow
             FBInviteCallback);
     }
 
-    private void FBInviteCallback(IAppRequestResult r)
+    private void FBInviteCallback(IAppRequestResult result)
     {
-       if(!string.IsNullOrEmpty(r.Error))
-           Debug.LogError(r.Error);
-       else if(!r.Cancelled)
+       if(!string.IsNullOrEmpty(result.Error))
+           Debug.LogError(result.Error);
+       else if(!result.Cancelled)
        {
            // Takes the same first 50 uninvited friends as the request did, so this matches the
            // sent set only while the list has not changed in between.

@@ -163,7 +163,7 @@ public class UIWindowSettings : UIWindow
 
 	    if (FBLinked)
 		{
-		    LoginManager.instance.UnlinkFacebook((callback) =>
+		    LoginManager.instance.UnlinkFacebook((result) =>
 		    {
 		        OnFacebookLinkRefresh();
 		    });

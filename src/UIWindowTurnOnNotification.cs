@@ -75,9 +75,9 @@ public class UIWindowTurnOnNotification : UIWindow
     public void OnTurnOnClick()
     {
         var iosVersion = Application.platform == RuntimePlatform.IPhonePlayer ? new Version(UnityEngine.iOS.Device.systemVersion) : new Version();
-        string s = iosVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
+        string settingsUrl = iosVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
 
-        Application.OpenURL(s);
+        Application.OpenURL(settingsUrl);
         Close();
     }
 }
