@@ -9,8 +9,8 @@ public class UI_BallShopItem : UI_ShopItem
     {
         image.sprite = ball.BallSprite;
         // Locked balls are drawn at half brightness; scale follows ball size.
-        float alpha = ball.IsLocked ? 0.5f : 1;
-        image.color = new Color(alpha, alpha, alpha);
+        float brightness = ball.IsLocked ? 0.5f : 1;
+        image.color = new Color(brightness, brightness, brightness);
         rect.transform.localScale = new Vector3(ball.Size, ball.Size, ball.Size);
     }
 }

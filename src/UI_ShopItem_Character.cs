@@ -8,7 +8,7 @@ public class UI_ShopItem_Character : UI_ShopItem
     {
         image.sprite = skin.Image;
         // The colour's alpha stays 1; only RGB is halved for locked skins.
-        float alpha = skin.IsLocked ? 0.5f : 1;
-        image.color = new Color(alpha, alpha, alpha);
+        float brightness = skin.IsLocked ? 0.5f : 1;
+        image.color = new Color(brightness, brightness, brightness);
     }
 }
