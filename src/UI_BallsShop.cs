@@ -104,13 +104,13 @@ public class UI_BallsShop : UI_Shop
     }
 
     /// <summary>
-    /// Driven by scroll page changes; _number indexes ballsList, so page order must match list
+    /// Driven by scroll page changes; pageIndex indexes ballsList, so page order must match list
     /// order.
     /// </summary>
-    public override void OnNumChangeEvent(int _number)
+    public override void OnNumChangeEvent(int pageIndex)
     {
-        Num = _number;
-        currentBall = ballsList[_number];
+        Num = pageIndex;
+        currentBall = ballsList[pageIndex];
         UpdateBallInfo();
     }
 

@@ -57,12 +57,12 @@ public class UI_CharacterShop : UI_Shop
         Price = currentSkin.skin.Price;
     }
     /// <summary>
-    /// _number must be a valid skinsList index, so pages must line up with it.
+    /// pageIndex must be a valid skinsList index, so pages must line up with it.
     /// </summary>
-    public override void OnNumChangeEvent(int _number)
+    public override void OnNumChangeEvent(int pageIndex)
     {
-        Num = _number;
-        currentSkin = skinsList[_number];
+        Num = pageIndex;
+        currentSkin = skinsList[pageIndex];
         UpdateSkinInfo();
     }
     public void OnBackClick()

@@ -144,10 +144,10 @@ public class UI_Shop : ObservableBehaviour
     /// <summary>
     /// Only showing the shop refreshes it; hiding just flips the bound flag.
     /// </summary>
-    public void SetVisibility(bool _vis)
+    public void SetVisibility(bool isVisible)
     {
-        IsVisible = _vis;
-        if (_vis)
+        IsVisible = isVisible;
+        if (isVisible)
         {
             UpdateShop();
         }
@@ -158,7 +158,7 @@ public class UI_Shop : ObservableBehaviour
     public virtual void UpdateShop()
     {
     }
-    public virtual void OnNumChangeEvent(int _number)
+    public virtual void OnNumChangeEvent(int pageIndex)
     {
 
     }
