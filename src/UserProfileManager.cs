@@ -41,10 +41,10 @@ public class UserProfileManager : Singleton<UserProfileManager>
     private object OpenSettings(string[] args)
     {
         Version systemVersion = Application.platform == RuntimePlatform.IPhonePlayer ? new Version(UnityEngine.iOS.Device.systemVersion) : new Version();
-        var message = args.Length > 1 ? args[1] : systemVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
-        Debug.Log("the settings url is:" + message);
-        Application.OpenURL(message);
-        return message;
+        var settingsUrl = args.Length > 1 ? args[1] : systemVersion.Major >= 10 ? "App-Prefs:root=NOTIFICATIONS_ID&path=" + Application.bundleIdentifier : "app-settings:";
+        Debug.Log("the settings url is:" + settingsUrl);
+        Application.OpenURL(settingsUrl);
+        return settingsUrl;
     }
     private object LoadAchievementDescriptions(string[] args) {
         
@@ -62,8 +62,8 @@ public class UserProfileManager : Singleton<UserProfileManager>
         return "loading...";
     }
 
-    void CallbackAchivmentsDescription(IAchievementDescription[] obj) {
-        foreach (var desc in obj)
+    void CallbackAchivmentsDescription(IAchievementDescription[] descriptions) {
+        foreach (var desc in descriptions)
         {
           Debug.Log(desc.title +"   " +desc.achievedDescription+"    " + desc.achievedDescription+"   " + desc.unachievedDescription);
         }
@@ -135,10 +135,10 @@ public class UserProfileManager : Singleton<UserProfileManager>
         CurrentUser.Settings.LoadAvatar(CurrentUser.Settings.Avatar);
         if (LoginManager.instance.UseFacebookToLogin)
         {
-            string[] displayName = FacebookPlatform.Instance.localUser.userName.Split(new char[] { ' ' });
+            string[] nameParts = FacebookPlatform.Instance.localUser.userName.Split(new char[] { ' ' });
             // With Facebook login, only the first space-separated word of the Facebook name is
             // shown.
-            CurrentUser.DisplayName = displayName.Length == 0 ? CurrentUser.DisplayName : displayName[0];
+            CurrentUser.DisplayName = nameParts.Length == 0 ? CurrentUser.DisplayName : nameParts[0];
         }
 
         BaseItem facebookAvatar;
