@@ -164,11 +164,11 @@ public class UserProfileInventory : ObservableObject
         // Wraps in both directions: with 3 balls, going back from index 0 gives 2 and going
         // forward from 2 gives 0. A ball not in the list has index -1, so forward gives 0. With no
         // owned balls the indexer throws.
-        var id = _ownedBalls.IndexOf(currentBall);
-        var newID = id + (direction ? 1 : -1);
-        newID = newID < 0 ? _ownedBalls.Count - 1 : (newID >= _ownedBalls.Count ? 0 : newID);
+        var index = _ownedBalls.IndexOf(currentBall);
+        var newIndex = index + (direction ? 1 : -1);
+        newIndex = newIndex < 0 ? _ownedBalls.Count - 1 : (newIndex >= _ownedBalls.Count ? 0 : newIndex);
 
-        return _ownedBalls[newID];
+        return _ownedBalls[newIndex];
     }
 
     public UserProfileInventory(List<ItemInstance> inventory, Dictionary<string, int> virtualCurrency,
