@@ -18,7 +18,7 @@ public class GameOverBound : MonoBehaviour
        
         if (coll.transform.tag == "Brick" )
         {
-            GameObject hitEffect = GameObject.Instantiate(EffectPool.instance.hitBaseParticle, this.transform.position, Quaternion.identity);
+            GameObject.Instantiate(EffectPool.instance.hitBaseParticle, this.transform.position, Quaternion.identity);
             // The result is 1 when the line belongs to the local player and 0 otherwise.
             GameManager.instance.GameOver(player, (GameResultType)(GameManager.instance.LocalPlayer.Type == player ? 1 : 0));
         }

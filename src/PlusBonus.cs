@@ -24,6 +24,6 @@ public class PlusBonus : RowObject, IDestroyable
 
     private void InstantiatePlusOneText()
     {
-        GameObject plusOneText = Instantiate(Singleton<EffectPool>.instance.BallPlus1, transform.position, Quaternion.identity);
+        Instantiate(Singleton<EffectPool>.instance.BallPlus1, transform.position, Quaternion.identity);
     }
 }

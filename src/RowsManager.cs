@@ -40,7 +40,7 @@ public class RowsManager : MonoBehaviour
 			Reset(false);
 		    foreach (var rowModel in value.Rows)
 		    {
-		        Row row = Row.CreateRow(this,rowModel);
+		        Row.CreateRow(this,rowModel);
 		    }
 
 		}
@@ -64,12 +64,12 @@ public class RowsManager : MonoBehaviour
     {
         Singleton<SoundManager>.instance.PlaySound(player.IsLocal? SoundId.CreateNewRow : SoundId.CreateEnemyRow);
 
-        Row newRow = Generator.GenerateRow(this.logic);
+        Generator.GenerateRow(this.logic);
     }
 
 	public void CreateCustomRow(List<RowObjectModel> elements)
 	{
-		Row newRow = Generator.GenerateCustomRow (this.logic, elements);
+		Generator.GenerateCustomRow (this.logic, elements);
 	}
 	   
 	public void RefreshBrickColors()
