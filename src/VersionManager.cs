@@ -27,7 +27,7 @@ public class VersionManager : Singleton<VersionManager>
     	if(BuildInfo.instance == null )
     	{
     	    // Loads the BuildInfo prefab from Resources so that its Awake registers the instance.
-    	    GameObject buildInfo = Instantiate(Resources.Load("BuildInfo")) as GameObject;
+    	    Instantiate(Resources.Load("BuildInfo"));
 		}
     }
 
