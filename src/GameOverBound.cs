@@ -19,8 +19,8 @@ public class GameOverBound : MonoBehaviour
         if (coll.transform.tag == "Brick" )
         {
             GameObject.Instantiate(EffectPool.instance.hitBaseParticle, this.transform.position, Quaternion.identity);
-            // The result is 1 when the line belongs to the local player and 0 otherwise.
-            GameManager.instance.GameOver(player, (GameResultType)(GameManager.instance.LocalPlayer.Type == player ? 1 : 0));
+            // The result is Loser when the line belongs to the local player and Winner otherwise.
+            GameManager.instance.GameOver(player, GameManager.instance.LocalPlayer.Type == player ? GameResultType.Loser : GameResultType.Winner);
         }
         else
         {
